@@ -113,8 +113,23 @@ namespace UI
             }
         }
 
+        /// <summary>
+        /// A granted purchase names the drawn vehicle and lets the mixing end; a refused one (too
+        /// little money, nothing left to draw) puts the dialog back to its opening state.
+        /// </summary>
         public void OpBuyVehicleResult(IOperationHandler handler, EOpRet retCode)
         {
+            TryBuyVehicle.Handler op = handler as TryBuyVehicle.Handler;
+            if (retCode == EOpRet.SUCCESS && op.Response.m_bSuccess)
+            {
+                m_vehicleId = op.Response.m_vehicleId;
+                m_state = EState.MIXED_SUCCESS;
+            }
+            else
+            {
+                StopAllCoroutines();
+                OnEnable();
+            }
         }
 
 

@@ -28,6 +28,15 @@ namespace UI
         {
             return s_arDb[key];
         }
+
+        /// <summary>
+        /// Looks key up in the selected language's table, building it first when needed.
+        /// </summary>
+        public static bool TryGetText(string key, out string text)
+        {
+            Init();
+            return s_arDb.TryGetValue(key, out text);
+        }
         
         public static void SelectLanguage(ELanguage eLang)
         {

@@ -140,7 +140,7 @@ namespace UI
 
                 // Assumes the factory array and the static table share indices, so factory slot i
                 // maps to weapon id i.
-                MMO.Client.Unity.StaticData.weapon weapDesc = StaticDb.Instance.weapon[i];
+                StaticData.weapon weapDesc = StaticDb.Instance.weapon[i];
 
                 bool isWeapAlt = weapDesc.is_alt.Value;
                 if (isWeapAlt && isSlotAlt || !isWeapAlt && !isSlotAlt) return i;

@@ -95,7 +95,7 @@ namespace UI
                     m_canvasGroup.interactable = false;
                     break;
                 }
-                m_time.text = Game.Time2Str(s_promoTime - (Reseption.RcClient.Instance.Rc.AccountCreateSecondsTime + timeDiff));
+                m_time.text = UI.Battle.BattleUi.Time2Str(s_promoTime - (Reseption.RcClient.Instance.Rc.AccountCreateSecondsTime + timeDiff));
                 yield return new WaitForSeconds(1);
             }
         }

@@ -31,7 +31,7 @@ namespace UI
             }
             else
             {
-                m_vipTime.text = Game.Time2Str(Reseption.RcClient.Instance.Rc.VipEndSecondsTime);
+                m_vipTime.text = UI.Battle.BattleUi.Time2Str(Reseption.RcClient.Instance.Rc.VipEndSecondsTime);
             }
         }
 

@@ -14,6 +14,13 @@ namespace Utils
         /// Counts callers needing the queue; the object is created on the first need only.
         /// </summary>
         private static int _requireCount;
+        /// <summary>
+        /// The running item after it moved itself: moved forward, the same walk meets it again and
+        /// passes it by. Cleared when a walk starts.
+        /// </summary>
+        private static IUpdatable _movedUpdatable;
+        private static ILateUpdatable _movedLateUpdatable;
+        private static IFixedUpdatable _movedFixedUpdatable;
 
         public UpdateQueue()
         {
@@ -54,6 +61,7 @@ namespace Utils
         /// </summary>
         public static void Update(IUpdateQueue queue)
         {
+            _movedUpdatable = null;
             var head = queue.head;
             if (head != null)
             {
@@ -82,6 +90,7 @@ namespace Utils
                             queue.current = next;
                             do
                             {
+                                if (next != _movedUpdatable)
                                 try
                                 {
                                     next.DoUpdate();
@@ -188,6 +197,7 @@ namespace Utils
                             // Moving the item being run steers the walk to its old successor, so
                             // items are neither skipped nor run twice.
                             queue.current = next;
+                            _movedUpdatable = updatable;
                         }
                     }
                     prev.next = next;
@@ -299,6 +309,7 @@ namespace Utils
 
         public static void LateUpdate(ILateUpdateQueue queue)
         {
+            _movedLateUpdatable = null;
             var head = queue.head;
             if (head != null)
             {
@@ -322,6 +333,7 @@ namespace Utils
                             queue.current = next;
                             do
                             {
+                                if (next != _movedLateUpdatable)
                                 try
                                 {
                                     next.DoLateUpdate();
@@ -414,6 +426,7 @@ namespace Utils
                         if (updatable == queue.current)
                         {
                             queue.current = next;
+                            _movedLateUpdatable = updatable;
                         }
                     }
                     prev.next = next;
@@ -511,6 +524,7 @@ namespace Utils
 
         public static void FixedUpdate(IFixedUpdateQueue queue)
         {
+            _movedFixedUpdatable = null;
             var head = queue.head;
             if (head != null)
             {
@@ -534,6 +548,7 @@ namespace Utils
                             queue.current = next;
                             do
                             {
+                                if (next != _movedFixedUpdatable)
                                 try
                                 {
                                     next.DoFixedUpdate();
@@ -623,6 +638,7 @@ namespace Utils
                         if (updatable == queue.current)
                         {
                             queue.current = next;
+                            _movedFixedUpdatable = updatable;
                         }
                     }
                     prev.next = next;

@@ -77,6 +77,14 @@ namespace MMO.Client.Unity.Reseption
             }
         }
 
+        /// <summary>
+        /// Group-wide states sent in Rc2Cl_ChangeGroupState.m_state after the member commands.
+        /// </summary>
+        public enum State
+        {
+            LOADING = EGroupStateCommand.NoReady + 1
+        }
+
         public class MemberInfo
         {
             public int accountId;

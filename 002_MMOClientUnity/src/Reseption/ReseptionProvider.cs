@@ -12,7 +12,8 @@ namespace MMO.Client.Unity.Reseption
 	{
 		DISCONNECT,
 		WAITING_FOR_CONNECT,
-		CONNECT
+		CONNECT,
+		Disconnected = DISCONNECT
 	};
 
     /// <summary>

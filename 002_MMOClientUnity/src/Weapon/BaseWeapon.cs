@@ -48,11 +48,11 @@ namespace MMO.Client.Unity.Weapon
         public float CooldownProgress { get { return (Time.time - m_fOldAttackTime) / Cooldown; } }
         public float ReloadProgress { get { return (Time.time - m_fStartReloadTime) / ReloadTime; } }
         public EWeaponState State { get; private set; }
-        public MMO.Client.Unity.World.Objects.Item Owner { get; private set; }
+        public MMO.Client.Unity.Item Owner { get; private set; }
         #endregion
 
         #region Method
-        public BaseWeapon(int iId, MMO.Client.Unity.World.Objects.Item owner)
+        public BaseWeapon(int iId, MMO.Client.Unity.Item owner)
         {
             // Ammo starts full.
             m_record = StaticDb.Instance.weapon[iId];

@@ -303,7 +303,7 @@ namespace UI.Battle
         /// Formats seconds as [h:]m:ss, with minutes padded only when hours are shown. Examples:
         /// 3725 gives "1:02:05" and 65 gives "1:05". Values under 60 give "0:ss".
         /// </summary>
-        public string Time2Str(int iTime)
+        public static string Time2Str(int iTime)
         {
             int iSeconds = 0;
             int iMin = 0;

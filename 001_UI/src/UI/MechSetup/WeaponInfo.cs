@@ -84,7 +84,7 @@ namespace UI.MechSetup
             }
 
             // A second damaging interactor adds damage over time, shown in red with its max_time.
-            if (dbBullet.interactor2_id != null && StaticDb.Instance.interactor[dbBullet.interactor2_id.Value].is_damage.Value == 1)
+            if (!dbBullet.interactor2_id.IsNull && StaticDb.Instance.interactor[dbBullet.interactor2_id.Value].is_damage.Value == 1)
             {
                 maxTime = StaticDb.Instance.interactor[dbBullet.interactor2_id.Value].max_time.Value;
                 power2 += dbBullet.power2.Value;

@@ -41,7 +41,7 @@ namespace Utils.UiAnim
             {
                 // Disabling jumps to the end position of the current direction and fires m_onEnd
                 // once.
-                ApplyPos(!m_reverse);
+                ApplyPos(m_reverse);
 
 
                 if (m_onEnd != null)

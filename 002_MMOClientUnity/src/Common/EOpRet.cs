@@ -1,0 +1,31 @@
+namespace MMO.Common
+{
+    /// <summary>
+    /// Result of an operation, sent as the response's return code; SUCCESS has three spellings.
+    /// </summary>
+    public enum EOpRet : short
+    {
+        SUCCESS = 0,
+        eOpRet_Success = SUCCESS,
+        OK = SUCCESS,
+        FAIL = 1,
+        NOT_ENOUGH_MONEY = 2,
+        NOT_FOUND = 3,
+        WRONG_STATE = 4,
+        TIMEOUT = 5,
+        DISCONNECTED = 6
+    }
+
+    /// <summary>
+    /// Handler of one sent request; GetResponse returns the server's answer once it has come.
+    /// </summary>
+    public interface IOperationHandler
+    {
+        object GetResponse();
+    }
+
+    /// <summary>
+    /// Called when the answer to a request arrives.
+    /// </summary>
+    public delegate void OpCallback(IOperationHandler handler, EOpRet ret);
+}
