@@ -331,8 +331,8 @@ namespace Example
         }
 
         /// <summary>
-        /// The active objects as a tree: components of the game, positions of world objects, texts, image fills and
-        /// colours, slider values, canvas group alpha and the preview colours of renderers.
+        /// The active objects as a tree: components of the game, poses of world objects, texts, image fills and
+        /// colours, slider values, canvas group alpha, playing sounds and the preview colours of renderers.
         /// </summary>
         public static string Show(string strPath = null)
         {
@@ -360,7 +360,7 @@ namespace Example
             }
             if (!(t is RectTransform) && arGame.Any())
             {
-                sb.Append(" pos=").Append(Str(t.position));
+                sb.Append(" pos=").Append(Str(t.position)).Append(" rot=").Append(Str(t.eulerAngles));
             }
             foreach (Component c in t.GetComponents<Component>())
             {
@@ -392,6 +392,10 @@ namespace Example
                 else if (c is Slider)
                 {
                     sb.Append(" value=").Append(((Slider)c).value.ToString("0.00", inv));
+                }
+                else if (c is AudioSource && ((AudioSource)c).isPlaying)
+                {
+                    sb.Append(" playing ").Append(((AudioSource)c).clip != null ? ((AudioSource)c).clip.name : "");
                 }
                 else if (c is CanvasGroup)
                 {

@@ -47,33 +47,34 @@ public class CoreTests
     public void UpdateQueueRunsEachItemOnceInOrderWhileItemsMoveThemselves()
     {
         EngineHost.Reset();
-        new GameObject("UpdateQueue").AddComponent<UpdateQueue>();
+        // The queue is named in each call, so a queue another test left behind plays no part.
+        IUpdateQueue queue = new GameObject("UpdateQueue").AddComponent<UpdateQueue>();
         var log = new List<string>();
         var items = new Dictionary<string, Item>();
         foreach (var strName in new[] { "A", "B", "C", "D", "E" })
         {
             items[strName] = new Item() { m_name = strName, m_log = log };
-            UpdateQueue.AddToUpdateQueue(items[strName]);
+            UpdateQueue.AddToUpdateQueue(queue, items[strName]);
         }
         Func<string> frame = () => { log.Clear(); Run(1); return string.Join("", log); };
 
         Assert.Equal("ABCDE", frame());
         // Removed during its own update: the head, then one in the middle.
-        items["A"].m_onUpdate = () => UpdateQueue.RemoveFromUpdateQueue(items["A"]);
-        items["C"].m_onUpdate = () => UpdateQueue.RemoveFromUpdateQueue(items["C"]);
+        items["A"].m_onUpdate = () => UpdateQueue.RemoveFromUpdateQueue(queue, items["A"]);
+        items["C"].m_onUpdate = () => UpdateQueue.RemoveFromUpdateQueue(queue, items["C"]);
         Assert.Equal("ABCDE", frame());
         Assert.Equal("BDE", frame());
         Assert.False(UpdateQueue.IsUpdating(items["C"]));
         // Moved during its own update: backwards to the front, then forwards past the next one.
-        items["D"].m_onUpdate = () => UpdateQueue.InsertToUpdateQueue(items["D"], items["B"]);
+        items["D"].m_onUpdate = () => UpdateQueue.InsertToUpdateQueue(queue, items["D"], items["B"]);
         Assert.Equal("BDE", frame());
         Assert.Equal("DBE", frame());
-        UpdateQueue.AddToUpdateQueue(items["A"]);
-        items["B"].m_onUpdate = () => UpdateQueue.InsertToUpdateQueue(items["B"], items["A"]);
+        UpdateQueue.AddToUpdateQueue(queue, items["A"]);
+        items["B"].m_onUpdate = () => UpdateQueue.InsertToUpdateQueue(queue, items["B"], items["A"]);
         Assert.Equal("DBEA", frame());
         Assert.Equal("DEBA", frame());
         // A new item inserted ahead during an update runs in the same frame, once.
-        items["E"].m_onUpdate = () => UpdateQueue.InsertToUpdateQueue(items["C"], items["A"]);
+        items["E"].m_onUpdate = () => UpdateQueue.InsertToUpdateQueue(queue, items["C"], items["A"]);
         Assert.Equal("DEBCA", frame());
         Assert.Equal("DEBCA", frame());
     }

@@ -5,7 +5,6 @@ using MMO.Client.Unity;
 using MMO.Client.Unity.World.Rules;
 using UI;
 using UnityEngine;
-using Utils;
 
 namespace Core
 {
@@ -56,6 +55,9 @@ namespace Core
         /// </summary>
         public GameRules Rules { get; private set; }
 
+        /// <summary>
+        /// The items now in the world.
+        /// </summary>
         public IEnumerable<Item> Items { get { return m_items; } }
 
         private void Awake()
@@ -68,8 +70,6 @@ namespace Core
             }
             s_instance = this;
             DontDestroyOnLoad(gameObject);
-            // The item views run through the update queue.
-            UpdateQueue.Require();
         }
 
         private void OnDestroy()
@@ -77,7 +77,6 @@ namespace Core
             if (object.ReferenceEquals(s_instance, this))
             {
                 s_instance = null;
-                UpdateQueue.Release();
             }
         }
 
@@ -141,7 +140,7 @@ namespace Core
 
         /// <summary>
         /// Called by the rules object of a level once its fields are set; it then builds the
-        /// views of the items already in the world.
+        /// views of the items already in the world, which take the properties they missed.
         /// </summary>
         public void SetRules(GameRules rules)
         {
@@ -149,6 +148,7 @@ namespace Core
             foreach (var item in m_items)
             {
                 rules.OnItemAdded(item);
+                item.ApplyProperties();
             }
         }
 

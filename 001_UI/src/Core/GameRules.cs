@@ -3,6 +3,7 @@ using LevelObjects;
 using MMO.Client.Unity;
 using ForeignItem = MMO.Client.Unity.Items.ForeignItem;
 using UnityEngine;
+using Utils;
 
 namespace Core
 {
@@ -41,7 +42,14 @@ namespace Core
         /// </summary>
         private void Start()
         {
+            // The item views run through the update queue.
+            UpdateQueue.Require();
             Game.Instance.SetRules(this);
+        }
+
+        private void OnDestroy()
+        {
+            UpdateQueue.Release();
         }
 
         public void OnItemAdded(Item item)

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -328,11 +327,11 @@ namespace UnityEngine
             }
         }
 
-        static void RunDestroys(bool bAll)
+        static void RunDestroys()
         {
             foreach (KeyValuePair<Object, float> kv in s_destroys.ToArray())
             {
-                if (bAll || kv.Value <= Time.time)
+                if (kv.Value <= Time.time)
                 {
                     s_destroys.Remove(kv);
                     if (kv.Key)
@@ -368,7 +367,7 @@ namespace UnityEngine
                 ResumeCoroutines(false);
                 Broadcast("LateUpdate");
                 ResumeCoroutines(true);
-                RunDestroys(false);
+                RunDestroys();
                 Input.EndFrame();
             }
             finally

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool m_bKeep;
         internal bool m_bPrefab;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool isStatic { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string strTag) { return tag == strTag; }
 
         public bool activeSelf { get { return m_bActive; } }
         public bool activeInHierarchy
@@ -147,16 +145,13 @@ namespace UnityEngine
             return res.ToArray();
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Collect<T>(typeof(T), true, includeInactive); }
-
-        T[] Collect<T>(Type type, bool bChildren, bool bInactive)
+        /// <summary>Components on this object and below (depth first), on active objects only.</summary>
+        public T[] GetComponentsInChildren<T>()
         {
             var res = new List<T>();
             var stack = new Stack<Transform>();
@@ -164,28 +159,17 @@ namespace UnityEngine
             while (stack.Count > 0)
             {
                 Transform t = stack.Pop();
-                GameObject go = t.gameObject;
-                if (bInactive || !bChildren || go.activeInHierarchy)
+                if (t.gameObject.activeInHierarchy)
                 {
-                    foreach (Component c in go.m_components)
-                    {
-                        if (type.IsInstanceOfType(c) && !c.m_bDestroyed)
-                        {
-                            res.Add((T)(object)c);
-                        }
-                    }
+                    res.AddRange(t.gameObject.GetComponents<T>());
                 }
-                if (bChildren)
+                for (int i = t.m_children.Count - 1; i >= 0; i--)
                 {
-                    for (int i = t.m_children.Count - 1; i >= 0; i--)
-                    {
-                        stack.Push(t.m_children[i]);
-                    }
+                    stack.Push(t.m_children[i]);
                 }
             }
             return res.ToArray();
         }
-
 
         internal override void DestroyNow() { Engine.DestroyTree(this); }
     }

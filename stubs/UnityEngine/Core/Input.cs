@@ -47,7 +47,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_mouse[button]; }
         public static bool GetMouseButtonUp(int button) { return s_mouseUp[button]; }
 
-        /// <summary>Unity's key names: "a", "1", "escape", "space", "left shift", "[1]"...</summary>
+        /// <summary>Unity's key names: "a", "1", "escape", "space", "left shift"...</summary>
         static KeyCode FromName(string name)
         {
             string n = name.Replace(" ", "");

@@ -68,7 +68,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        /// <summary>Prints and remembers the request; the host decides when to stop.</summary>
     }
 
     public static class Screen
@@ -82,7 +81,7 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
-        /// <summary>Nothing is drawn.</summary>
+        /// <summary>Nothing is drawn, as in a player build.</summary>
         public static void DrawLine(Vector3 start, Vector3 end) { }
     }
 

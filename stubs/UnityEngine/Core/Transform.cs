@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine: Transform tree (local and world position, rotation, scale) and RectTransform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_parent;
         internal List<Transform> m_children = new List<Transform>();
@@ -53,7 +52,6 @@ namespace UnityEngine
             return new Vector3(s.x != 0 ? v.x / s.x : 0, s.y != 0 ? v.y / s.y : 0, s.z != 0 ? v.z / s.z : 0);
         }
 
-
         // ---------- hierarchy ----------
         public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
@@ -94,7 +92,6 @@ namespace UnityEngine
             }
         }
 
-
         /// <summary>A child by name, or by a path "a/b/c" of names below this one.</summary>
         public Transform Find(string n)
         {
@@ -118,18 +115,15 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     }
 
-    /// <summary>A Transform with a rectangle in its parent's rectangle (layout is not computed: rect is sizeDelta around the pivot).</summary>
+    /// <summary>A Transform with a rectangle (no layout is computed: rect is sizeDelta around a centred pivot).</summary>
     public sealed class RectTransform : Transform
     {
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100f, 100f);
 
         RectTransform() { }
 
-        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+        public Rect rect { get { return new Rect(-0.5f * sizeDelta.x, -0.5f * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
     }
 }
