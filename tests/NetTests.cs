@@ -119,7 +119,7 @@ public class NetTests
     {
         Assert.True(Login(""));
         Account account = m_server.FindAccount(m_rc.AccountId);
-        account.m_money = 100;
+        account.m_money = 0;
         IOperationHandler handler;
         Assert.Equal(EOpRet.NOT_ENOUGH_MONEY, Call(cb => m_rc.TryBuyVehicle(account.m_saleVehicleId, "", "", m_rc.SalesInfo.token, cb), out handler));
         Assert.False(((TryBuyVehicle.Handler)handler).Response.m_bSuccess);

@@ -421,11 +421,18 @@ namespace UnityEngine
         {
             s_iSuspend = 0;
             s_strPendingScene = null;
-            foreach (GameObject go in s_objects.ToArray())
+            // OnDestroy handlers may create objects again (a singleton asked for on the way out), so repeat until none is left.
+            bool bAny = true;
+            while (bAny)
             {
-                if (!go.m_bDestroyed && go.transform.m_parent == null)
+                bAny = false;
+                foreach (GameObject go in s_objects.ToArray())
                 {
-                    go.DestroyNow();
+                    if (!go.m_bDestroyed && go.transform.m_parent == null)
+                    {
+                        go.DestroyNow();
+                        bAny = true;
+                    }
                 }
             }
             s_objects.Clear();
