@@ -79,6 +79,9 @@ namespace Example
             GameServer = new global::Server.Game.GameServer();
             Scenes.SetUpLevel(GameServer, Setting("reception.level"));
             PhotonServerRegistry.Register(Setting("game.address"), Setting("game.application"), GameServer);
+            // A player's result becomes his account's reward (and the same again for watching an ad); the bot has no account.
+            GameServer.GameEnded += arRows => arRows.ForEach(row => Reception.Accounts.Where(a => a.m_name == row.m_name).ToList().ForEach(a =>
+                Enum.GetValues(typeof(Reseption.ERcReward)).Cast<Reseption.ERcReward>().ToList().ForEach(e => Reception.AddReward(a.m_id, e, row.m_golds, 0, row.m_xp))));
 
             EngineHost.BuildScene = Scenes.Build;
             Load("Start");
@@ -295,7 +298,7 @@ namespace Example
         }
 
         /// <summary>
-        /// Parses a typed value: numbers, bools (1/0), enum names, "x,y,z" vectors, "r,g,b[,a]" colours, and
+        /// Parses a typed value: numbers, bools (1/0), enum names, "x,y,z" vectors, "r,g,b[,a]" colours, a pointer event by its "x,y" delta, and
         /// objects by path (the component of the type on it).
         /// </summary>
         public static object Parse(string str, Type t)
@@ -317,6 +320,10 @@ namespace Example
             {
                 float[] f = str.Split(',').Select(s => float.Parse(s, inv)).ToArray();
                 return t == typeof(Vector3) ? new Vector3(f[0], f[1], f[2]) : t == typeof(Vector2) ? (object)new Vector2(f[0], f[1]) : new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
+            }
+            if (t == typeof(UnityEngine.EventSystems.PointerEventData))
+            {
+                return new UnityEngine.EventSystems.PointerEventData() { delta = (Vector2)Parse(str, typeof(Vector2)) };
             }
             if (t == typeof(LayerMask))
             {
@@ -397,6 +404,11 @@ namespace Example
                 {
                     sb.Append(" playing ").Append(((AudioSource)c).clip != null ? ((AudioSource)c).clip.name : "");
                 }
+                else if (c is ParticleSystem)
+                {
+                    var arFirst = new ParticleSystem.Particle[1];
+                    sb.Append(" particles=").Append(((ParticleSystem)c).GetParticles(arFirst) > 0 ? ((ParticleSystem)c).particleCount + " rot=" + Str(arFirst[0].rotation3D) : "0");
+                }
                 else if (c is CanvasGroup)
                 {
                     sb.Append(" alpha=").Append(((CanvasGroup)c).alpha.ToString("0.00", inv));
@@ -466,12 +478,13 @@ namespace Example
                     case "axis": Input.SetAxis(arArgs[0], float.Parse(arArgs[1], inv)); break;
                     case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), arArgs[0], true), arArgs[1] == "1"); break;
                     case "mouse": Input.SetMouseButton(int.Parse(arArgs[0], inv), arArgs[1] == "1"); break;
+                    case "slide": Find(arArgs[0]).GetComponent<Slider>().value = float.Parse(arArgs[1], inv); break;
                     case "joy": Utils.Joystick.Joystick.SetValue(arArgs[0], new Vector3(float.Parse(arArgs[1], inv), float.Parse(arArgs[2], inv), 0)); break;
                     case "place": Console.WriteLine("Placed " + PathTo(Place(arArgs[0], arArgs.Skip(1).ToArray()).transform)); break;
                     case "show": Console.Write(Show(arArgs.Length > 0 ? arArgs[0] : null)); break;
                     case "quit": return false;
                     default: Console.WriteLine("Commands: load <scene> | run <frames> | wait <scene> [frames] | press <object> | click <object> | call <Component>.<Method> [args] | "
-                        + "server <reception|game> <Method> [args] | get <Type>.<member>... | axis <name> <value> | key <KeyCode> <0|1> | mouse <button> <0|1> | joy <name> <x> <y> | "
+                        + "server <reception|game> <Method> [args] | get <Type>.<member>... | axis <name> <value> | key <KeyCode> <0|1> | mouse <button> <0|1> | slide <object> <value> | joy <name> <x> <y> | "
                         + "place <Component> [field=value...] | show [object] | quit"); break;
                 }
             }

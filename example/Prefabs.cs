@@ -65,13 +65,16 @@ namespace Example
             view.m_bodyRenderer = Scenes.Obj("Body", go.transform, true).AddComponent<MeshRenderer>();
             view.m_cannon = Scenes.Obj("Cannon", go.transform, true).transform;
             view.m_cannon.localPosition = new Vector3(0, 1.5f, 0);
+            // The turret's barrels point along its -right (Player.CANNON_ROTATION): at rest they face the hull's forward.
+            view.m_cannon.localRotation = Quaternion.Euler(0, 90, 0);
             view.m_cannon.gameObject.AddComponent<MeshRenderer>();
             var slots = new List<WeaponSlot>();
             foreach (ESlotType e in Enum.GetValues(typeof(ESlotType)))
             {
                 var slot = Scenes.Obj("Slot " + e, view.m_cannon, true).AddComponent<WeaponSlot>();
                 slot.m_type = e;
-                slot.transform.localPosition = new Vector3((int)e % 2 == 0 ? -1 : 1, (int)e / 2 * 0.8f, 0.5f);
+                slot.transform.localPosition = new Vector3(-0.5f, (int)e / 2 * 0.8f, (int)e % 2 == 0 ? -1 : 1);
+                slot.transform.localRotation = Quaternion.Euler(0, -90, 0);
                 slots.Add(slot);
             }
             view.m_weaponSlots = slots.ToArray();

@@ -110,6 +110,10 @@ namespace Example
             GameObject canvas = bUi ? Host.Find("Canvas") : null;
             GameObject go = Obj(type.Name, canvas != null ? canvas.transform : null, false, bUi);
             Component c = AddTo(go, type);
+            foreach (AudioSource source in go.GetComponents<AudioSource>())
+            {
+                source.clip = source.clip ?? (AudioClip)Asset(typeof(AudioClip), type.Name);
+            }
             foreach (string str in arFields)
             {
                 int iEq = str.IndexOf('=');
@@ -242,9 +246,9 @@ namespace Example
                 Put<TeamScoreProgressView>(ui.transform, "EnemyScore", true, "m_isFriend", false);
                 for (int i = 0; i < s_arPoints.Length; i++)
                 {
-                    SceneObject<MMO.Server.World.Objects.DominationPoint>("DominationPoint " + s_arPoints[i], POINT_ID + i, s_arPointX[i], 0, 0, "m_name", s_arPoints[i]);
-                    Put<DominationPointView>(ui.transform, "DominationPointView " + s_arPoints[i], true,
-                        "m_friendColor", Color.green, "m_enamyColor", Color.red, "m_neutralColor", Color.gray, "m_rad", 40f);
+                    var point = SceneObject<MMO.Server.World.Objects.DominationPoint>("DominationPoint " + s_arPoints[i], POINT_ID + i, s_arPointX[i], 0, 0, "m_name", s_arPoints[i]);
+                    Set(point, "m_view", Put<DominationPointView>(ui.transform, "DominationPointView " + s_arPoints[i], true,
+                        "m_friendColor", Color.green, "m_enamyColor", Color.red, "m_neutralColor", Color.gray, "m_rad", 40f));
                 }
             }
         }

@@ -70,6 +70,7 @@ namespace LevelObjects
             {
                 Item.AddInteractor -= OnAddInteractor;
                 Item.RemoveInteractor -= OnRemoveInteractor;
+                Item.BulletCasted -= OnCastBullet;
                 OnDetachItem();
                 if (onDetachItem != null)
                 {
@@ -87,6 +88,7 @@ namespace LevelObjects
                 }
                 Item.AddInteractor += OnAddInteractor;
                 Item.RemoveInteractor += OnRemoveInteractor;
+                Item.BulletCasted += OnCastBullet;
             }
             else
             {

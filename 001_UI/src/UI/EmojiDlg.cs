@@ -51,12 +51,12 @@ namespace UI
 
         void Start()
         {
-            m_dialogView.gameObject.SetActive(false);
-            // Only items present under the dialog at Start get an Owner. Items added later would
-            // hit a null Owner on click.
+            // Only items present under the dialog at Start get an Owner, found while it is still
+            // active. Items added later would hit a null Owner on click.
             var views = m_dialogView.GetComponentsInChildren<EmojiItemView>();
             foreach (var view in views)
                 view.Owner = this;
+            m_dialogView.gameObject.SetActive(false);
             m_btnImage.color = m_closeBtnColor;
 
         }

@@ -67,6 +67,7 @@ namespace UI
 
         void UM_OnPlayerConnected()
         {
+            UM_GameServiceManager.OnPlayerConnected -= UM_OnPlayerConnected;
             string playerId = string.Empty;
 
             playerId = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.playerId;

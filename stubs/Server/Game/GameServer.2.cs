@@ -273,7 +273,8 @@ namespace Server.Game
             bot.m_fNextBotSend = Time.time + 0.25f;
             SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = bot.m_id, m_pos = V(bot.m_pos), m_bMove = true, m_fSvVelX = bot.m_vVel.x, m_fSvVelY = bot.m_vVel.z }, null);
             ServerItem enemy = m_items.Values.Where(x => IsEnemy(bot, x)).OrderBy(x => Vector3.Distance(x.m_pos, bot.m_pos)).FirstOrDefault();
-            if (enemy != null) SendAll(EGameEventCode.ItemLookTo, new Sv2Cl_ItemLookTo() { m_itemId = bot.m_id, m_point = V(enemy.m_pos) }, null);
+            // A look point is along the turret's forward, whose barrels point along its -right (as Player sends it).
+            if (enemy != null) SendAll(EGameEventCode.ItemLookTo, new Sv2Cl_ItemLookTo() { m_itemId = bot.m_id, m_point = V(bot.m_pos + Quaternion.Euler(0, 90, 0) * (enemy.m_pos - bot.m_pos)) }, null);
         }
 
         /// <summary>
@@ -318,7 +319,8 @@ namespace Server.Game
                 fProgress += fDt / CaptureTime;
                 if (fProgress >= 1.0f)
                 {
-                    fProgress = 0.0f;
+                    // An owned point shows a full bar (DominationPointView.OnChangeTeam).
+                    fProgress = 1.0f;
                     SetSceneProp(point.m_id, "teamId", iTeam);
                     SetSceneProp(point.m_id, "captureTeam", 0);
                 }
@@ -341,11 +343,17 @@ namespace Server.Game
             }
         }
 
+        /// <summary>
+        /// The players' results when a game ends (the host pays them as rewards on the reception server).
+        /// </summary>
+        public event System.Action<List<Sv2Cl_PlayerResult>> GameEnded;
+
         private void EndGame(int iWinnerTeam)
         {
             m_bEnded = true;
             List<Sv2Cl_PlayerResult> arRows = m_items.Values.Select(x => new Sv2Cl_PlayerResult() { m_avatarId = x.m_id, m_name = x.Name, m_team = x.Team, m_kills = x.m_kills, m_deads = x.m_deads, m_xp = x.m_xp, m_golds = x.m_golds }).ToList();
             SendAll(EGameEventCode.GameEnd, new Sv2Cl_GameEnd() { m_winnerTeam = iWinnerTeam, m_players = arRows }, null);
+            if (GameEnded != null) GameEnded(arRows);
         }
     }
 }

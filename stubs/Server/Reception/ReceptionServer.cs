@@ -124,7 +124,8 @@ namespace Server.Reception
             m_data.m_bans.RemoveAll(b => b.m_until < DateTime.UtcNow);
         }
 
-        private void Save()
+        /// <summary>Writes the accounts to the data file (after each request; the host may change an account and save it).</summary>
+        public void Save()
         {
             if (m_strDataFile != null)
             {

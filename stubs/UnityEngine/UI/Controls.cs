@@ -7,7 +7,9 @@ namespace UnityEngine
 {
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
+        private float m_fAlpha = 1f;
+        /// <summary>Kept within 0..1, as the engine does.</summary>
+        public float alpha { get { return m_fAlpha; } set { m_fAlpha = Mathf.Clamp01(value); } }
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }

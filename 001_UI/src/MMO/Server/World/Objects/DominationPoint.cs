@@ -27,9 +27,18 @@ namespace MMO.Server.World.Objects
         public float captureProgress;
 
         public string m_name;
+        /// <summary>
+        /// The point's HUD marker, handed this point once the local avatar is known.
+        /// </summary>
+        public UI.Battle.DominationPointView m_view;
 
         public event Action<float> onChangeCaptureProgress;
         public event Action<int> onChangeTeam;
+
+        public override void OnStart()
+        {
+            Core.Game.Instance.WaitPlayerConnected(avatar => m_view.DominationPoint = this);
+        }
 
         protected override void OnPropertyChangedWhithValue(string strName, object val)
         {
