@@ -122,6 +122,13 @@ namespace Example
             {
                 weapon.m_shootDelayEffectPref = Scenes.Prefab("WindUp" + iId, false).AddComponent<ParticleSystem>();
             }
+            // The Rocket Pod locks on tanks (Default layer; the local one's is 15) within half its 60-unit reach.
+            if (iId == 4)
+            {
+                weapon.m_targetingPref = Scenes.Prefab("Targeting" + iId, false).AddComponent<TargeringModule>();
+                weapon.m_targetingPref.m_range = 30;
+                weapon.m_targetingPref.m_targetsMask = 1;
+            }
             return weapon;
         }
 

@@ -186,12 +186,6 @@ public class BattleTests
         int iHp = Bot.Hp;
         Assert.True(Host.Press("WeaponSlot BOTTOM_RIGHT/OnActivate"));
         Assert.True(Host.RunUntil(() => Bot.Hp < iHp, 60));
-
-        // An alt weapon fires once a press.
-        ServerSlot rockets = Sv(player.Item).m_slots[(int)ESlotType.TOP_LEFT];
-        Assert.True(Host.Press("WeaponSlot TOP_LEFT/OnActivate"));
-        Host.Run(30);
-        Assert.Equal(5, rockets.m_bullets);
     }
 
     [Fact]
@@ -358,5 +352,32 @@ public class BattleTests
         var friend = Host.Find("FriendScore").GetComponent<TeamScoreProgressView>();
         Assert.Equal("2", friend.m_cout.text);
         Assert.Equal(0.02f, friend.m_progress.fillAmount, 3);
+    }
+
+    [Fact]
+    public void TargetingGatesTheRocketPodAndNamesTheBot()
+    {
+        Player player = Battle();
+        Host.Find("Slot TOP_LEFT").GetComponent<UI.MechSetup.WeaponSlot>().SetWeapon(4);
+        Spawn(player);
+        ServerSlot rockets = Sv(player.Item).m_slots[(int)ESlotType.TOP_LEFT];
+        WeaponController w = player.Weapons[(int)ESlotType.TOP_LEFT];
+        var module = w.GetComponentInChildren<TargeringModule>();
+        // The bot is some 40 units off, out of range: nothing is sent.
+        Host.Run(60);
+        Assert.False(w.IsCanFire());
+        Assert.True(Host.Press("WeaponSlot TOP_LEFT/OnActivate"));
+        Host.Run(10);
+        Assert.Equal(6, rockets.m_bullets);
+
+        // Driving up to it: the module names the bot; one press, one attack, and the rockets hit it.
+        Input.SetAxis("Horizontal", 1);
+        Assert.True(Host.RunUntil(() => module.GetTarget() != null, 300));
+        Input.SetAxis("Horizontal", 0);
+        Assert.Equal(Bot.m_id, module.GetTarget().Item.Id);
+        int iHp = Bot.Hp;
+        Assert.True(Host.Press("WeaponSlot TOP_LEFT/OnActivate"));
+        Assert.True(Host.RunUntil(() => Bot.Hp < iHp, 30));
+        Assert.Equal(5, rockets.m_bullets);
     }
 }
