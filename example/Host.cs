@@ -76,12 +76,9 @@ namespace Example
 
             Reception = new ReceptionServer(PathOf("reception.data")) { GameHost = Setting("game.host"), Level = Setting("reception.level") };
             PhotonServerRegistry.Register(Setting("reception.address"), Setting("reception.application"), Reception);
-            GameServer = new global::Server.Game.GameServer();
+            GameServer = global::Server.Game.GameServer.Register(Setting("game.address"), Setting("game.application"));
             Scenes.SetUpLevel(GameServer, Setting("reception.level"));
-            PhotonServerRegistry.Register(Setting("game.address"), Setting("game.application"), GameServer);
-            // A player's result becomes his account's reward (and the same again for watching an ad); the bot has no account.
-            GameServer.GameEnded += arRows => arRows.ForEach(row => Reception.Accounts.Where(a => a.m_name == row.m_name).ToList().ForEach(a =>
-                Enum.GetValues(typeof(Reseption.ERcReward)).Cast<Reseption.ERcReward>().ToList().ForEach(e => Reception.AddReward(a.m_id, e, row.m_golds, 0, row.m_xp))));
+            GameServer.GameEnded += Reception.AddResults;
 
             EngineHost.BuildScene = Scenes.Build;
             Load("Start");

@@ -23,7 +23,7 @@ namespace Example
     public static class Scenes
     {
         /// <summary>
-        /// Fields a scene leaves null on purpose: no weapon has a targeting module.
+        /// Fields a scene leaves null on purpose: a weapon has a targeting module only where Prefabs gives it one.
         /// </summary>
         static readonly HashSet<string> s_keepNull = new HashSet<string>() { "m_targetingPref", "m_endFireEffect" };
         /// <summary>
@@ -358,8 +358,7 @@ namespace Example
         /// </summary>
         internal static GameObject Prefab(string strName, bool bRect)
         {
-            GameObject go = bRect ? new GameObject(strName, typeof(RectTransform)) : new GameObject(strName);
-            return EngineHost.MakePrefab(go);
+            return EngineHost.MakePrefab(Obj(strName, null, true, bRect));
         }
 
         /// <summary>
@@ -420,7 +419,10 @@ namespace Example
             return text;
         }
 
-        static Component AddTo(GameObject go, Type t)
+        /// <summary>
+        /// Adds (or finds) a component of type t; a game component is queued to be filled at iDepth.
+        /// </summary>
+        static Component AddTo(GameObject go, Type t, int iDepth = 0)
         {
             if (t == typeof(Transform) || t == typeof(RectTransform))
             {
@@ -442,16 +444,13 @@ namespace Example
                 ((Button)c).targetGraphic = (Graphic)AddTo(go, typeof(Image));
                 Label(go.transform, null);
             }
-            else if (c is Slider || c is ScrollRect)
+            else if (c is ScrollRect)
             {
-                if (c is ScrollRect)
-                {
-                    ((ScrollRect)c).content = (RectTransform)AddTo(Obj("Content", go.transform, true, true), typeof(RectTransform));
-                }
+                ((ScrollRect)c).content = (RectTransform)AddTo(Obj("Content", go.transform, true, true), typeof(RectTransform));
             }
             if (IsGame(c.GetType()))
             {
-                s_toFill.Enqueue(new KeyValuePair<Component, int>(c, 0));
+                s_toFill.Enqueue(new KeyValuePair<Component, int>(c, iDepth));
             }
             return c;
         }
@@ -600,18 +599,8 @@ namespace Example
             bool bHidden = s_hidden.Contains(strField) || strField.Contains("Dlg") || t.Name.Contains("Dlg");
             bool bUi = owner is RectTransform || t.Namespace != null && t.Namespace.StartsWith("UI") || typeof(UIBehaviour).IsAssignableFrom(t);
             GameObject go = IsPrefabField(strField) ? Prefab(strField, bUi) : Obj(strField, owner, !bHidden, bUi);
-            int iCount = s_toFill.Count;
-            object res = t == typeof(GameObject) ? go : (object)AddTo(go, t);
-            if (s_toFill.Count > iCount)
-            {
-                // The new component fills one level deeper.
-                var kv = s_toFill.ToArray();
-                s_toFill.Clear();
-                foreach (var item in kv)
-                {
-                    s_toFill.Enqueue(ReferenceEquals(item.Key, res) ? new KeyValuePair<Component, int>(item.Key, iDepth + 1) : item);
-                }
-            }
+            // The new component fills one level deeper.
+            object res = t == typeof(GameObject) ? go : (object)AddTo(go, t, iDepth + 1);
             if (IsPrefabField(strField))
             {
                 s_prefabs[key] = (UnityEngine.Object)res;

@@ -25,9 +25,8 @@ public class BattleTests
     /// </summary>
     static Player Battle(string strLevel = "Level1")
     {
-        string strDir = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
         Advertisement.TestResult = ShowResult.Failed;
-        Assert.True(Host.Start("persistentDataPath=" + strDir, "reception.data=" + Path.Combine(strDir, "r.json"), "reception.level=" + strLevel));
+        Assert.True(Host.Start(StartTests.Fresh("reception.level=" + strLevel)));
         Assert.True(Host.Press("OnPressStartBtn"));
         Assert.True(Host.RunUntil(() => Host.Scene == strLevel && Host.Get<Player>() != null && Host.Get<Player>().View != null, 200));
         Host.Run(3);
@@ -300,8 +299,7 @@ public class BattleTests
     [Fact]
     public void AdRewardIsPaidWhenWatchedAndAnUnconfirmedTokenIsResentOnTheNextStart()
     {
-        string strDir = Path.Combine(Path.GetTempPath(), "reward-" + Guid.NewGuid().ToString("N"));
-        string[] arSettings = { "persistentDataPath=" + strDir, "reception.data=" + Path.Combine(strDir, "r.json") };
+        string[] arSettings = StartTests.Fresh();
         Advertisement.TestResult = ShowResult.Finished;
         Assert.True(Host.Start(arSettings));
         var account = Host.Reception.Accounts.Single();

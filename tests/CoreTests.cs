@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ExitGames.Client.Photon;
-using MMO.Common;
-using Reseption;
-using Server.Reception;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Utils;
 using Xunit;
 
@@ -97,50 +92,5 @@ public class CoreTests
         Assert.Equal(0, wall.layer);
         Assert.Equal(8, child.layer);
         Assert.True(Raycast.Cast(Vector3.zero, new Vector3(0, 0, 10), out hit, new Transform[0]));
-    }
-
-    [Fact]
-    public void UnpaidPurchaseGrantsNothingAndPaidOneIsCreditedByTheServer()
-    {
-        EngineHost.Reset();
-        PhotonServerRegistry.Clear();
-        PhotonServerRegistry.Register("localhost:5055", "Reception", new ReceptionServer());
-        var rcClient = new GameObject("RcClient").AddComponent<RcClient>();
-        bool bLogged = false;
-        rcClient.Connect("localhost:5055", "Reception");
-        rcClient.Rc.Login(string.Empty, b => bLogged = b);
-        Run(5);
-        Assert.True(bLogged);
-        int iMoney = rcClient.Rc.Money;
-
-        IAP iap = IAP.Instance;
-        if (!iap.Inited)
-        {
-            iap.Init();
-        }
-        Run(2);
-        Assert.True(iap.IsInitialized());
-        var answers = new List<IOperationHandler>();
-        Action<IOperationHandler> onComplete = h => answers.Add(h);
-        iap.onOperationComplete += onComplete;
-        try
-        {
-            iap.TryBuy(iap.STARTER_PACK);
-            Run(5);
-            Assert.Equal(new IOperationHandler[] { null }, answers);
-            Assert.Equal(iMoney, rcClient.Rc.Money);
-
-            StandardPurchasingModule.AnswerPaidForTests(true);
-            iap.TryBuy(iap.STARTER_PACK);
-            Run(5);
-            Assert.Equal(2, answers.Count);
-            Assert.NotNull(answers[1]);
-            Assert.True(rcClient.Rc.Money > iMoney);
-        }
-        finally
-        {
-            StandardPurchasingModule.AnswerPaidForTests(false);
-            iap.onOperationComplete -= onComplete;
-        }
     }
 }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Core;
 using Core.Weapon;
 using Example;
 using LevelObjects;
 using MMO.Client.Unity.Reseption;
+using MMO.Common.NetData;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -199,8 +199,7 @@ public class MenuTests
 
     static bool StartFresh()
     {
-        string strDir = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
-        return Host.Start("persistentDataPath=" + strDir, "reception.data=" + Path.Combine(strDir, "reception.json"));
+        return Host.Start(StartTests.Fresh());
     }
 
     static Rc Rc { get { return Reseption.RcClient.Instance.Rc; } }
@@ -268,6 +267,18 @@ public class MenuTests
             storage.m_mechSlots[iSlot] = iOldWeapon;
             storage.m_primaryColor = oldColor;
         }
+    }
+
+    [Fact]
+    public void GroupJoinFillsTheFirstFreeSlotAndExitLeavesAGap()
+    {
+        Group group = new Group(1, "a");
+        group.ProcessRcEvent(new Rc2Cl_ChangeGroupState() { m_state = (int)EGroupStateCommand.Join, m_accId = 2, m_name = "b" });
+        group.ProcessRcEvent(new Rc2Cl_ChangeGroupState() { m_state = (int)EGroupStateCommand.Join, m_accId = 3, m_name = "c" });
+        group.ProcessRcEvent(new Rc2Cl_ChangeGroupState() { m_state = (int)EGroupStateCommand.Exit, m_accId = 2 });
+        Assert.Null(group.Members[1]);
+        group.ProcessRcEvent(new Rc2Cl_ChangeGroupState() { m_state = (int)EGroupStateCommand.Join, m_accId = 4, m_name = "d" });
+        Assert.Equal(4, group.Members[1].accountId);
     }
 
     [Fact]

@@ -23,9 +23,9 @@ public class ShopTests
     /// Settings for a fresh run (its own PlayerPrefs folder, reception accounts file and remote config);
     /// the access token the last test left in memory is dropped, so a new account logs in.
     /// </summary>
-    static string[] Fresh(string strDir = null, string strData = null)
+    static string[] Fresh(string strData = null)
     {
-        strDir = strDir ?? Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
+        string strDir = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(strDir);
         string strCfg = Path.Combine(strDir, "trueapi.cfg");
         File.WriteAllText(strCfg, "promo_strider=1\npromo_strider.token=t\npromo_bastion=1\n");
@@ -141,6 +141,7 @@ public class ShopTests
         Host.Click("Thimble2");
         Host.Run(40);
         Assert.Equal(2, Rc.Items.Count());
+        Assert.Equal(100000 - StaticDb.Instance.vehicle[Rc.Items.Last().vehicle_id.Value].price.Value, Rc.Money);
         var view = box.m_pivots[1].GetComponentInChildren<LevelObjects.TankView>();
         Assert.StartsWith("Tank" + Rc.Items.Last().vehicle_id.Value + " ", view.name);
         Assert.Null(box.m_pivots[0].GetComponentInChildren<LevelObjects.TankView>());
@@ -270,7 +271,7 @@ public class ShopTests
     public void Profile_NoTimeForNonVip_BuyVipAndChangeName_GoogleLinkSwitchesAccount()
     {
         string strData = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N") + ".json");
-        Assert.True(Host.Start(Fresh(null, strData)));
+        Assert.True(Host.Start(Fresh(strData)));
         Account first = Mine;
         var screen = Host.Get<SelectCharacterScreen>();
         Host.Press("ProfileBtn");
@@ -294,7 +295,7 @@ public class ShopTests
         string strGoogle = PlayerPrefs.GetString(GooglePlayManager.PLAYER_ID_KEY, "");
 
         // A second device signed in to the same Google account sees the first account and switches to it.
-        Assert.True(Host.Start(Fresh(null, strData)));
+        Assert.True(Host.Start(Fresh(strData)));
         Assert.NotEqual(first.m_id, Rc.AccountId);
         PlayerPrefs.SetString(GooglePlayManager.PLAYER_ID_KEY, strGoogle);
         Host.Press("ProfileBtn");

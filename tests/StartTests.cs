@@ -16,7 +16,7 @@ public class StartTests
     /// <summary>
     /// Settings for a fresh run: its own PlayerPrefs folder and reception accounts file.
     /// </summary>
-    static string[] Fresh(params string[] arMore)
+    internal static string[] Fresh(params string[] arMore)
     {
         string strDir = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
         return new[] { "persistentDataPath=" + strDir, "reception.data=" + Path.Combine(strDir, "reception.json") }.Concat(arMore).ToArray();

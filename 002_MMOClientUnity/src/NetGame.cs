@@ -53,6 +53,7 @@ namespace MMO.Client.Unity
 
         #region Property
         public Item Avatar { get; private set; }
+        public IEnumerable<Item> Items { get { return m_items.Values; } }
         public int PingTime { get { return m_peer.RoundTripTime; } }
         public Scene Scene { get; private set; }
         public GameListener GameListener { get; private set; }
@@ -222,7 +223,7 @@ namespace MMO.Client.Unity
                     {
                         Sv2Cl_BulletCast cast = (Sv2Cl_BulletCast)data;
                         Item item = Find(cast.m_itemId);
-                        if (item != null) item.CastBullet(new Bullet() { Owner = item, SlotId = cast.m_slotId, WeaponId = cast.m_weaponId });
+                        if (item != null) item.CastBullet(new Bullet() { SlotId = cast.m_slotId });
                         return true;
                     }
                 case EGameEventCode.Emoji:

@@ -44,9 +44,9 @@ namespace MMO.Client.Unity
 
         /// <summary>
         /// Sends request as operation opCode; the callback gets the handler holding the answer.
-        /// Returns false, and never calls back, when the peer is not connected.
+        /// It never calls back when the peer is not connected.
         /// </summary>
-        public bool SendRequest<TResponse>(byte opCode, object request, OperationHandler<TResponse> handler, OpCallback callback) where TResponse : class
+        public void SendRequest<TResponse>(byte opCode, object request, OperationHandler<TResponse> handler, OpCallback callback) where TResponse : class
         {
             int iId = ++m_iRequestId;
             m_pending[iId] = delegate(OperationResponse response)
@@ -58,10 +58,8 @@ namespace MMO.Client.Unity
                 }
             };
             Dictionary<byte, object> parameters = new Dictionary<byte, object>() { { 0, request }, { 1, iId } };
-            if (m_peer.OpCustom(opCode, parameters, true))
-                return true;
-            m_pending.Remove(iId);
-            return false;
+            if (!m_peer.OpCustom(opCode, parameters, true))
+                m_pending.Remove(iId);
         }
 
         /// <summary>

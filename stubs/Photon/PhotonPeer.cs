@@ -5,7 +5,7 @@ using System.Diagnostics;
 
 namespace ExitGames.Client.Photon
 {
-    public enum StatusCode { Connect = 1024, Disconnect = 1025, ExceptionOnConnect = 1023, TimeoutDisconnect = 1040, DisconnectByServer = 1041 }
+    public enum StatusCode { Connect = 1024, Disconnect = 1025, ExceptionOnConnect = 1023 }
 
     public enum ConnectionProtocol { Udp = 0, Tcp = 1 }
 
@@ -31,7 +31,6 @@ namespace ExitGames.Client.Photon
     {
         public byte OperationCode;
         public short ReturnCode;
-        public string DebugMessage;
         public Dictionary<byte, object> Parameters;
 
         public object this[byte key]

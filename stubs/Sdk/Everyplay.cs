@@ -1,20 +1,14 @@
 // Stand-in for the Everyplay video recording SDK: it keeps the recording state and metadata; nothing is recorded.
 using System.Collections.Generic;
-using System.Linq;
 
 public static class Everyplay
 {
     static bool s_bRecording;
 
     /// <summary>
-    /// Metadata set for the current recording (the host may show it).
+    /// Metadata set for the current recording, shown with the sharing dialog.
     /// </summary>
-    public static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
-
-    /// <summary>
-    /// How many times the sharing dialog was opened (the host may show it).
-    /// </summary>
-    public static int SharingModalCount { get; private set; }
+    static readonly Dictionary<string, object> Metadata = new Dictionary<string, object>();
 
     public static bool IsSupported() { return true; }
     public static bool IsRecordingSupported() { return true; }
@@ -40,7 +34,6 @@ public static class Everyplay
 
     public static void ShowSharingModal()
     {
-        SharingModalCount++;
-        System.Console.WriteLine("[Everyplay] sharing dialog {" + string.Join(", ", Metadata.Select(kv => kv.Key + "=" + kv.Value)) + "}");
+        System.Console.WriteLine("[Everyplay] sharing dialog {" + UnityEngine.StandIn.Join(Metadata) + "}");
     }
 }

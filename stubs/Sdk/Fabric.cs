@@ -1,17 +1,5 @@
 // Stand-in for Fabric Answers (Crashlytics analytics): events are written to the console.
 using System.Collections.Generic;
-using System.Linq;
-
-namespace Fabric
-{
-    /// <summary>
-    /// Keeps the namespace Fabric non-empty (the game imports it).
-    /// </summary>
-    public static class FabricInfo
-    {
-        public const string Kit = "Answers";
-    }
-}
 
 namespace Fabric.Answers
 {
@@ -29,7 +17,7 @@ namespace Fabric.Answers
 
         static void Write(string strEvent, Dictionary<string, object> attrs)
         {
-            string strAttrs = attrs == null ? "" : " {" + string.Join(", ", attrs.Select(kv => kv.Key + "=" + kv.Value)) + "}";
+            string strAttrs = attrs == null ? "" : " {" + UnityEngine.StandIn.Join(attrs) + "}";
             System.Console.WriteLine("[Answers] " + strEvent + strAttrs);
         }
     }

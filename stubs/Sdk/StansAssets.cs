@@ -97,16 +97,14 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 public static class UM_ShareUtility
 {
     /// <summary>
-    /// The last share, kept for the host to show.
+    /// The last share, kept for the tests to read.
     /// </summary>
-    public static string LastCaption { get; private set; }
     public static string LastMessage { get; private set; }
     public static Texture2D LastTexture { get; private set; }
     public static int ShareCount { get; private set; }
 
     public static void ShareMedia(string caption, string message, Texture2D texture)
     {
-        LastCaption = caption;
         LastMessage = message;
         LastTexture = texture;
         ShareCount++;

@@ -18,10 +18,6 @@ namespace Core
         private static Game s_instance;
 
         private NetGame m_netGame;
-        /// <summary>
-        /// Items now in the world, so rules that start after they arrived still get their views.
-        /// </summary>
-        private List<Item> m_items = new List<Item>();
         private List<Action<Item>> m_arWaitPlayer = new List<Action<Item>>();
 
         public event Action<bool> OnConnectingResult;
@@ -58,7 +54,7 @@ namespace Core
         /// <summary>
         /// The items now in the world.
         /// </summary>
-        public IEnumerable<Item> Items { get { return m_items; } }
+        public IEnumerable<Item> Items { get { return m_netGame.Items; } }
 
         private void Awake()
         {
@@ -99,7 +95,6 @@ namespace Core
             {
                 Subscribe(m_netGame, false);
             }
-            m_items.Clear();
             m_netGame = new NetGame();
             Subscribe(m_netGame, true);
             m_netGame.Connect(settings.ServerAddress, settings.ApplicationName);
@@ -134,7 +129,6 @@ namespace Core
         public void EndGame()
         {
             m_netGame.EndGame();
-            m_items.Clear();
             m_arWaitPlayer.Clear();
         }
 
@@ -145,7 +139,7 @@ namespace Core
         public void SetRules(GameRules rules)
         {
             Rules = rules;
-            foreach (var item in m_items)
+            foreach (var item in Items)
             {
                 rules.OnItemAdded(item);
                 item.ApplyProperties();
@@ -199,7 +193,6 @@ namespace Core
 
         void NetGame_OnItemAdded(Item item)
         {
-            m_items.Add(item);
             if (Rules != null)
             {
                 Rules.OnItemAdded(item);
@@ -222,7 +215,6 @@ namespace Core
 
         void NetGame_OnItemRemoved(Item item)
         {
-            m_items.Remove(item);
             if (Rules != null)
             {
                 Rules.OnItemRemoved(item);

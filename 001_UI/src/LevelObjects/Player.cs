@@ -621,11 +621,6 @@ namespace LevelObjects
 
         public void FixedUpdate()
         {
-            // The avatar is in the world before its tank model comes with the vehicle property.
-            if (m_view == null)
-            {
-                return;
-            }
             m_iPhysFrameId++;
 
             // The hull moves only while Active and while the commanded speed is above 1. It always

@@ -19,8 +19,6 @@ namespace Utils
         /// passes it by. Cleared when a walk starts.
         /// </summary>
         private static IUpdatable _movedUpdatable;
-        private static ILateUpdatable _movedLateUpdatable;
-        private static IFixedUpdatable _movedFixedUpdatable;
 
         public UpdateQueue()
         {
@@ -309,7 +307,6 @@ namespace Utils
 
         public static void LateUpdate(ILateUpdateQueue queue)
         {
-            _movedLateUpdatable = null;
             var head = queue.head;
             if (head != null)
             {
@@ -333,7 +330,6 @@ namespace Utils
                             queue.current = next;
                             do
                             {
-                                if (next != _movedLateUpdatable)
                                 try
                                 {
                                     next.DoLateUpdate();
@@ -426,7 +422,6 @@ namespace Utils
                         if (updatable == queue.current)
                         {
                             queue.current = next;
-                            _movedLateUpdatable = updatable;
                         }
                     }
                     prev.next = next;
@@ -524,7 +519,6 @@ namespace Utils
 
         public static void FixedUpdate(IFixedUpdateQueue queue)
         {
-            _movedFixedUpdatable = null;
             var head = queue.head;
             if (head != null)
             {
@@ -548,7 +542,6 @@ namespace Utils
                             queue.current = next;
                             do
                             {
-                                if (next != _movedFixedUpdatable)
                                 try
                                 {
                                     next.DoFixedUpdate();
@@ -638,7 +631,6 @@ namespace Utils
                         if (updatable == queue.current)
                         {
                             queue.current = next;
-                            _movedFixedUpdatable = updatable;
                         }
                     }
                     prev.next = next;

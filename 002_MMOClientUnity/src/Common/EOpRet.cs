@@ -12,8 +12,7 @@ namespace MMO.Common
         NOT_ENOUGH_MONEY = 2,
         NOT_FOUND = 3,
         WRONG_STATE = 4,
-        TIMEOUT = 5,
-        DISCONNECTED = 6
+        TIMEOUT = 5
     }
 
     /// <summary>

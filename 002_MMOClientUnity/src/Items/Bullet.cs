@@ -5,11 +5,9 @@ namespace MMO.Client.Unity.Items
     /// </summary>
     public class Bullet
     {
-        public MMO.Client.Unity.Item Owner { get; set; }
         /// <summary>
         /// Slot of the weapon that fired; negative when no slot did.
         /// </summary>
         public int SlotId { get; set; }
-        public int WeaponId { get; set; }
     }
 }

@@ -46,13 +46,9 @@ namespace Server.Game
                 m_rules[Domination.ScoreTeam2] = 0;
                 m_rules[Domination.MaxScore] = MaxScore;
             }
-            if (Bot)
-            {
-                // Deactivated since long ago, so it spawns on the first update.
-                ServerItem bot = NewItem(2, "Bot");
-                bot.m_bAi = true;
-                bot.m_slots[0].m_weaponId = DefaultWeapon;
-            }
+            // Deactivated since long ago, so it spawns on the first update.
+            ServerItem bot = NewItem(2, "Bot");
+            bot.m_bAi = true;
         }
 
         private ServerItem NewItem(int iTeam, string strName)
@@ -98,7 +94,6 @@ namespace Server.Game
             item.m_vHome = item.m_pos;
             item.m_vWaypoint = item.m_pos;
             item.m_fRot = item.Team == 1 ? 90.0f : 270.0f;
-            item.m_vVel = Vector3.zero;
             foreach (ServerSlot slot in item.m_slots)
             {
                 slot.m_bReloading = false;
@@ -205,7 +200,7 @@ namespace Server.Game
             attacker.m_golds += 5;
             SetState(item, EItemStates.Dead);
             int iKills = m_items.Values.Where(x => x.Team == attacker.Team).Sum(x => x.m_kills);
-            if (KillLimit > 0 && iKills >= KillLimit) EndGame(attacker.Team);
+            if (iKills >= KillLimit) EndGame(attacker.Team);
         }
 
         private static bool IsEnemy(ServerItem shooter, ServerItem item)
@@ -266,12 +261,12 @@ namespace Server.Game
                 bot.m_vWaypoint = bot.m_vHome + new Vector3((float)(m_random.NextDouble() * 2 - 1) * BotRange, 0, (float)(m_random.NextDouble() * 2 - 1) * BotRange);
                 return;
             }
-            bot.m_vVel = vTo.normalized * bot.MoveSpeed;
+            Vector3 vVel = vTo.normalized * bot.MoveSpeed;
             bot.m_pos += vTo.normalized * Mathf.Min(bot.MoveSpeed * fDt, vTo.magnitude);
             bot.m_fRot = Mathf.Atan2(vTo.x, vTo.z) * Mathf.Rad2Deg;
             if (Time.time < bot.m_fNextBotSend) return;
             bot.m_fNextBotSend = Time.time + 0.25f;
-            SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = bot.m_id, m_pos = V(bot.m_pos), m_bMove = true, m_fSvVelX = bot.m_vVel.x, m_fSvVelY = bot.m_vVel.z }, null);
+            SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = bot.m_id, m_pos = V(bot.m_pos), m_bMove = true, m_fSvVelX = vVel.x, m_fSvVelY = vVel.z }, null);
             ServerItem enemy = m_items.Values.Where(x => IsEnemy(bot, x)).OrderBy(x => Vector3.Distance(x.m_pos, bot.m_pos)).FirstOrDefault();
             // A look point is along the turret's forward, whose barrels point along its -right (as Player sends it).
             if (enemy != null) SendAll(EGameEventCode.ItemLookTo, new Sv2Cl_ItemLookTo() { m_itemId = bot.m_id, m_point = V(bot.m_pos + Quaternion.Euler(0, 90, 0) * (enemy.m_pos - bot.m_pos)) }, null);
@@ -344,7 +339,7 @@ namespace Server.Game
         }
 
         /// <summary>
-        /// The players' results when a game ends (the host pays them as rewards on the reception server).
+        /// The players' results when a game ends (the reception server pays them as rewards).
         /// </summary>
         public event System.Action<List<Sv2Cl_PlayerResult>> GameEnded;
 

@@ -33,22 +33,13 @@ namespace Server.Game
     {
         #region Settings
         public float SpawnDelay { get; set; } = 5.0f;
-        /// <summary>Seconds an item stays Dead before it is Deactivated.</summary>
-        public float DeadTime { get; set; } = 2.0f;
-        /// <summary>Kills of one team that end the game; 0 for none.</summary>
-        public int KillLimit { get; set; } = 20;
         public float GameTime { get; set; } = 300.0f;
-        public bool Bot { get; set; } = true;
-        public int DefaultVehicle { get; set; } = 0;
-        /// <summary>Weapon of slot 0 before the player equips one; also the bot's weapon.</summary>
-        public int DefaultWeapon { get; set; } = 1;
         /// <summary>Enemies farther than this from a player are hidden from him; 0 hides none.</summary>
         public float ViewRange { get; set; } = 0.0f;
-        public List<Vector3> SpawnPointsTeam1 { get; } = new List<Vector3>() { new Vector3(-20, 0.25f, -5), new Vector3(-20, 0.25f, 5) };
-        public List<Vector3> SpawnPointsTeam2 { get; } = new List<Vector3>() { new Vector3(20, 0.25f, -5), new Vector3(20, 0.25f, 5) };
+        private List<Vector3> SpawnPointsTeam1 { get; } = new List<Vector3>() { new Vector3(-20, 0.25f, -5), new Vector3(-20, 0.25f, 5) };
+        private List<Vector3> SpawnPointsTeam2 { get; } = new List<Vector3>() { new Vector3(20, 0.25f, -5), new Vector3(20, 0.25f, 5) };
         /// <summary>Capture points; with any, the game plays by the domination rules.</summary>
         public List<DominationPointSettings> DominationPoints { get; } = new List<DominationPointSettings>();
-        public int MaxScore { get; set; } = 100;
         /// <summary>Seconds one team alone on a point needs to take it.</summary>
         public float CaptureTime { get; set; } = 5.0f;
         /// <summary>Property values the level's scene objects (by id) take when a game starts.</summary>
@@ -59,6 +50,14 @@ namespace Server.Game
         private const float HitRadius = 1.5f;
         private const float BotRange = 10.0f;
         private const int ShieldInteractor = 2;
+        /// <summary>Seconds an item stays Dead before it is Deactivated.</summary>
+        private const float DeadTime = 2.0f;
+        /// <summary>Kills of one team that end the game.</summary>
+        private const int KillLimit = 20;
+        private const int DefaultVehicle = 0;
+        /// <summary>Weapon of slot 0 before the player equips one; also the bot's weapon.</summary>
+        private const int DefaultWeapon = 1;
+        private const int MaxScore = 100;
 
         private List<Connection> m_connections = new List<Connection>();
         private Dictionary<int, ServerItem> m_items = new Dictionary<int, ServerItem>();
@@ -73,7 +72,6 @@ namespace Server.Game
         private bool m_bEnded;
 
         public IEnumerable<ServerItem> Items { get { return m_items.Values; } }
-        public bool Ended { get { return m_bEnded; } }
 
         public static GameServer Register(string strAddress = "localhost:5056", string strApplication = "MMO")
         {
@@ -204,7 +202,6 @@ namespace Server.Game
             ServerItem me = c.m_avatar;
             if (me.m_state != EItemStates.Active) return EOpRet.WRONG_STATE;
             me.m_pos = V(data.m_pos);
-            me.m_vVel = new Vector3(data.m_vel.x, 0, data.m_vel.y);
             SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = me.m_id, m_pos = data.m_pos, m_bMove = data.m_bMove, m_fSvVelX = data.m_vel.x, m_fSvVelY = data.m_vel.y }, c);
             return EOpRet.SUCCESS;
         }

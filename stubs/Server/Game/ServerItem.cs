@@ -27,7 +27,6 @@ namespace Server.Game
         public EItemStates m_state = EItemStates.Deactivated;
         public Vector3 m_pos;
         public float m_fRot;
-        public Vector3 m_vVel;
         /// <summary>The vehicle last asked for, known or not.</summary>
         public int m_vehicleId;
         public Dictionary<string, object> m_props = new Dictionary<string, object>();

@@ -23,12 +23,11 @@ namespace Server.Reception
         public string GameHost { get; set; } = "localhost:5056";
         /// <summary>Battle level named in the matchmaking answer.</summary>
         public string Level { get; set; } = "Level1";
-        public int NewAccountMoney { get; set; } = 1000;
         /// <summary>
         /// Store product id to what a paid purchase credits: gold, money, VIP days (the profile's
         /// buy-VIP path opens the buy-gold dialog, so the gold packs carry the VIP time).
         /// </summary>
-        public Dictionary<string, int[]> Products { get; } = new Dictionary<string, int[]>()
+        private Dictionary<string, int[]> Products { get; } = new Dictionary<string, int[]>()
         {
             { "gold_small", new[] { 100, 0, 7 } },
             { "gold_medium", new[] { 550, 0, 30 } },
@@ -42,6 +41,7 @@ namespace Server.Reception
         private readonly List<List<Account>> m_groups = new List<List<Account>>();
         private readonly HashSet<Account> m_ready = new HashSet<Account>();
         private readonly Random m_random = new Random();
+        private const int NewAccountMoney = 1000;
         private static readonly JsonSerializerOptions s_json = new JsonSerializerOptions() { IncludeFields = true };
 
         /// <summary>What the data file holds.</summary>
@@ -109,6 +109,19 @@ namespace Server.Reception
                 session.Send(ERcEventCode.HaveReward, reward);
             }
             return reward.m_token;
+        }
+
+        /// <summary>A game's results, as the game server reports them: a player's becomes his account's reward (and the same again for watching an ad); the bot has no account.</summary>
+        public void AddResults(List<Sv2Cl_PlayerResult> arRows)
+        {
+            foreach (Sv2Cl_PlayerResult row in arRows)
+            {
+                foreach (Account account in m_data.m_accounts.Where(a => a.m_name == row.m_name))
+                {
+                    AddReward(account.m_id, Reseption.ERcReward.eRcReward_Default, row.m_golds, 0, row.m_xp);
+                    AddReward(account.m_id, Reseption.ERcReward.eRcReward_Ads, row.m_golds, 0, row.m_xp);
+                }
+            }
         }
 
         public IServerConnection Accept(IServerPeer peer)

@@ -78,9 +78,7 @@ namespace UnityEngine
             s_newOwner = owner;
             try
             {
-                var c = (Component)Activator.CreateInstance(type, true);
-                c.m_gameObject = owner;
-                return c;
+                return (Component)Activator.CreateInstance(type, true);
             }
             finally
             {
@@ -134,7 +132,7 @@ namespace UnityEngine
             }
         }
 
-        static List<GameObject> Subtree(GameObject root)
+        internal static List<GameObject> Subtree(GameObject root)
         {
             var res = new List<GameObject>();
             var stack = new Stack<Transform>();

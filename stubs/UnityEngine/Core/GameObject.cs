@@ -29,7 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject { get { return this; } }
         public Transform transform { get { return m_transform; } }
         public int layer { get; set; }
         public bool isStatic { get; set; }
@@ -80,12 +79,9 @@ namespace UnityEngine
             {
                 foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (GetComponent(req.m_Type0) == null)
                     {
-                        if (t != null && GetComponent(t) == null)
-                        {
-                            AddComponent(t);
-                        }
+                        AddComponent(req.m_Type0);
                     }
                 }
             }
@@ -154,18 +150,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             var res = new List<T>();
-            var stack = new Stack<Transform>();
-            stack.Push(m_transform);
-            while (stack.Count > 0)
+            foreach (GameObject go in Engine.Subtree(this))
             {
-                Transform t = stack.Pop();
-                if (t.gameObject.activeInHierarchy)
+                if (go.activeInHierarchy)
                 {
-                    res.AddRange(t.gameObject.GetComponents<T>());
-                }
-                for (int i = t.m_children.Count - 1; i >= 0; i--)
-                {
-                    stack.Push(t.m_children[i]);
+                    res.AddRange(go.GetComponents<T>());
                 }
             }
             return res.ToArray();

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>The host sets axes, keys, mouse buttons and the mouse position; "Down"/"Up" are true during the first frame after a change (or until the next frame ends when set between frames).</summary>
+    /// <summary>The host sets axes, keys and mouse buttons; "Down"/"Up" are true during the first frame after a change (or until the next frame ends when set between frames).</summary>
     public static class Input
     {
         static Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>();
         static bool[] s_mouse = new bool[3], s_mouseUp = new bool[3];
-
-        public static Vector3 mousePosition { get; set; }
 
         // ---------- host setters (not Unity) ----------
         public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
@@ -71,7 +69,6 @@ namespace UnityEngine
             s_axes.Clear();
             s_keys.Clear();
             s_mouse = new bool[3];
-            mousePosition = Vector3.zero;
         }
     }
 

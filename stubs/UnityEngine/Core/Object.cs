@@ -232,28 +232,5 @@ namespace UnityEngine
                 go.transform.root.gameObject.m_bKeep = true;
             }
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var res = new List<T>();
-            foreach (GameObject go in Engine.s_objects)
-            {
-                if (go.activeInHierarchy)
-                {
-                    if (go is T)
-                    {
-                        res.Add(go as T);
-                    }
-                    foreach (Component c in go.m_components)
-                    {
-                        if (c is T && (!(c is Behaviour) || ((Behaviour)c).enabled))
-                        {
-                            res.Add(c as T);
-                        }
-                    }
-                }
-            }
-            return res.ToArray();
-        }
     }
 }

@@ -36,7 +36,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
@@ -46,7 +45,6 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         /// <summary>The Rigidbody on this object or the nearest parent.</summary>
         public Rigidbody attachedRigidbody
         {
@@ -80,7 +78,7 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
             Vector3 lo = LocalCenter - LocalHalfSize, hi = LocalCenter + LocalHalfSize;
-            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity, fSign = 0f;
+            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
             int iAxis = -1;
             for (int i = 0; i < 3; i++)
             {
@@ -92,14 +90,14 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i], s = -1f;
+                float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
                 if (t1 > t2)
                 {
-                    float tmp = t1; t1 = t2; t2 = tmp; s = 1f;
+                    float tmp = t1; t1 = t2; t2 = tmp;
                 }
                 if (t1 > tMin)
                 {
-                    tMin = t1; iAxis = i; fSign = s;
+                    tMin = t1; iAxis = i;
                 }
                 tMax = Math.Min(tMax, t2);
                 if (tMin > tMax)
@@ -111,10 +109,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 n = Vector3.zero;
-            n[iAxis] = fSign;
             hitInfo.point = ray.GetPoint(tMin);
-            hitInfo.normal = (transform.rotation * n).normalized;
             hitInfo.distance = tMin;
             hitInfo.collider = this;
             return true;
@@ -141,7 +136,7 @@ namespace UnityEngine
     /// <summary>Nothing is simulated: MovePosition/MoveRotation move the transform at once.</summary>
     public class Rigidbody : Component
     {
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+        public Vector3 position { get { return transform.position; } }
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
     }
@@ -153,22 +148,21 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
 
-        /// <summary>Enabled colliders on active objects in the layer mask; UseGlobal counts triggers, as Unity's default setting does.</summary>
-        static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction qti)
+        /// <summary>Enabled colliders on active objects in the layer mask.</summary>
+        static IEnumerable<Collider> Colliders(int layerMask)
         {
-            foreach (GameObject go in Engine.s_objects.ToArray())
+            foreach (GameObject go in Engine.s_objects)
             {
-                if (go.m_bDestroyed || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0)
+                if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0)
                 {
                     continue;
                 }
                 foreach (Component c in go.m_components)
                 {
                     var col = c as Collider;
-                    if (col != null && col.enabled && !col.m_bDestroyed && !(col.isTrigger && qti == QueryTriggerInteraction.Ignore))
+                    if (col != null && col.enabled && !col.m_bDestroyed)
                     {
                         yield return col;
                     }
@@ -177,11 +171,11 @@ namespace UnityEngine
         }
 
         /// <summary>The closest hit along the ray.</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
             bool bHit = false;
-            foreach (Collider col in Colliders(layerMask, queryTriggerInteraction))
+            foreach (Collider col in Colliders(layerMask))
             {
                 RaycastHit h;
                 if (col.Hit(ray, maxDistance, out h) && (!bHit || h.distance < hitInfo.distance))
@@ -192,21 +186,21 @@ namespace UnityEngine
             }
             return bHit;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             RaycastHit hit;
-            return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask, queryTriggerInteraction);
+            return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
         }
 
-        /// <summary>Colliders whose box comes within the radius of the position.</summary>
+        /// <summary>Colliders whose box comes within the radius of the position (no collider is a trigger, so queryTriggerInteraction changes nothing).</summary>
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             var res = new List<Collider>();
-            foreach (Collider col in Colliders(layerMask, queryTriggerInteraction))
+            foreach (Collider col in Colliders(layerMask))
             {
                 if ((col.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)
                 {

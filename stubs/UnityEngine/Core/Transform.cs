@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: Transform tree (local and world position, rotation, scale) and RectTransform.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,9 +31,8 @@ namespace UnityEngine
         /// <summary>World scale, ignoring the skew that rotated parents add.</summary>
         public Vector3 lossyScale { get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; } }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 position)
         {
@@ -59,7 +57,6 @@ namespace UnityEngine
         public Transform GetChild(int index) { return m_children[index]; }
         public int GetSiblingIndex() { return m_parent != null ? m_parent.m_children.IndexOf(this) : 0; }
 
-        public void SetParent(Transform parent) { SetParent(parent, true); }
         /// <summary>Re-parents; with worldPositionStays the world position, rotation and scale are kept. Active state changes run OnEnable/OnDisable.</summary>
         public void SetParent(Transform parent, bool worldPositionStays)
         {

@@ -6,7 +6,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public RenderTexture targetTexture { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
@@ -18,11 +17,17 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Camera cam in FindObjectsOfType<Camera>())
+                foreach (GameObject go in Engine.s_objects)
                 {
-                    if (cam.CompareTag("MainCamera"))
+                    if (go.tag == "MainCamera" && go.activeInHierarchy)
                     {
-                        return cam;
+                        foreach (Camera cam in go.GetComponents<Camera>())
+                        {
+                            if (cam.enabled)
+                            {
+                                return cam;
+                            }
+                        }
                     }
                 }
                 return null;
@@ -53,17 +58,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
-        /// <summary>
-        /// A ray from the near plane through the screen point (pixels).
-        /// </summary>
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            float fT = TanHalfFov;
-            var vLocal = new Vector3((position.x / pixelWidth - 0.5f) * 2f * fT * aspect, (position.y / pixelHeight - 0.5f) * 2f * fT, 1f);
-            Vector3 vDir = transform.rotation * vLocal;
-            return new Ray(transform.position + vDir * nearClipPlane, vDir.normalized);
         }
 
         /// <summary>

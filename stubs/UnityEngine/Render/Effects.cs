@@ -16,11 +16,9 @@ namespace UnityEngine
 
         public struct Particle
         {
-            public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
             public Vector3 rotation3D { get; set; }
             public float remainingLifetime { get; set; }
-            public float startLifetime { get; set; }
         }
 
         /// <summary>
@@ -31,10 +29,8 @@ namespace UnityEngine
             readonly ParticleSystem m_ps;
             internal MainModule(ParticleSystem ps) { m_ps = ps; }
 
-            public float duration { get { return m_ps.m_fDuration; } set { m_ps.m_fDuration = value; } }
-            public bool loop { get { return m_ps.m_bLoop; } set { m_ps.m_bLoop = value; } }
+            public float duration { get { return m_ps.m_fDuration; } }
             public bool playOnAwake { get { return m_ps.m_bPlayOnAwake; } set { m_ps.m_bPlayOnAwake = value; } }
-            public MinMaxCurve startLifetime { get { return m_ps.m_fStartLifetime; } set { m_ps.m_fStartLifetime = value.constant; } }
             public MinMaxCurve startSpeed { get { return m_ps.m_fStartSpeed; } set { m_ps.m_fStartSpeed = value.constant; } }
 
             /// <summary>
@@ -55,7 +51,6 @@ namespace UnityEngine
         }
 
         [SerializeField] float m_fDuration = 5f;
-        [SerializeField] bool m_bLoop = true;
         [SerializeField] bool m_bPlayOnAwake = true;
         [SerializeField] int m_iMaxParticles = 1000;
         [SerializeField] float m_fStartLifetime = 5f;
@@ -70,8 +65,8 @@ namespace UnityEngine
         sealed class State
         {
             public readonly List<Particle> m_particles = new List<Particle>();
-            public bool m_bBegun, m_bPlaying, m_bEmitting;
-            public float m_fSimTime = Time.time, m_fPlayTime, m_fToEmit;
+            public bool m_bBegun, m_bEmitting;
+            public float m_fSimTime = Time.time, m_fToEmit;
         }
 
         readonly State m_state = new State();
@@ -84,18 +79,18 @@ namespace UnityEngine
         /// </summary>
         public float emissionRate { get { return m_fRate; } set { m_fRate = value; } }
 
-        public bool isPlaying { get { Simulate(); return m_state.m_bPlaying; } }
         public int particleCount { get { Simulate(); return m_state.m_particles.Count; } }
 
         /// <summary>
-        /// Brings the particles up to Time.time. A system set to play on awake plays from its creation; an inactive object's system stands still.
+        /// Brings the particles up to Time.time: they age, and while it emits new ones are born at the rate. A system set to play on awake
+        /// emits from its creation (it loops); an inactive object's system stands still.
         /// </summary>
         void Simulate()
         {
             if (!m_state.m_bBegun)
             {
                 m_state.m_bBegun = true;
-                m_state.m_bPlaying = m_state.m_bEmitting = m_bPlayOnAwake;
+                m_state.m_bEmitting = m_bPlayOnAwake;
             }
             float fDt = Time.time - m_state.m_fSimTime;
             m_state.m_fSimTime = Time.time;
@@ -103,12 +98,10 @@ namespace UnityEngine
             {
                 return;
             }
-            Vector3 vExtra = m_bVelEnabled ? m_vVel : Vector3.zero;
             for (int i = m_state.m_particles.Count - 1; i >= 0; i--)
             {
                 Particle p = m_state.m_particles[i];
                 p.remainingLifetime -= fDt;
-                p.position += (p.velocity + vExtra) * fDt;
                 if (p.remainingLifetime <= 0f)
                 {
                     m_state.m_particles.RemoveAt(i);
@@ -120,45 +113,20 @@ namespace UnityEngine
             }
             if (m_state.m_bEmitting)
             {
-                float fEmitTime = m_bLoop ? fDt : Mathf.Min(fDt, m_fDuration - m_state.m_fPlayTime);
-                m_state.m_fPlayTime += fDt;
-                m_state.m_fToEmit += m_fRate * Mathf.Max(fEmitTime, 0f);
+                m_state.m_fToEmit += m_fRate * fDt;
                 for (; m_state.m_fToEmit >= 1f; m_state.m_fToEmit -= 1f)
                 {
                     if (m_state.m_particles.Count < m_iMaxParticles)
                     {
-                        m_state.m_particles.Add(new Particle { position = transform.position, velocity = transform.forward * m_fStartSpeed, remainingLifetime = m_fStartLifetime, startLifetime = m_fStartLifetime });
+                        m_state.m_particles.Add(new Particle { velocity = transform.forward * m_fStartSpeed, remainingLifetime = m_fStartLifetime });
                     }
                 }
-                if (!m_bLoop && m_state.m_fPlayTime >= m_fDuration)
-                {
-                    m_state.m_bEmitting = false;
-                }
-            }
-            if (!m_state.m_bEmitting && m_state.m_particles.Count == 0)
-            {
-                m_state.m_bPlaying = false;
-            }
-        }
-
-        List<ParticleSystem> Systems(bool withChildren)
-        {
-            return withChildren ? new List<ParticleSystem>(GetComponentsInChildren<ParticleSystem>()) : new List<ParticleSystem> { this };
-        }
-
-        public void Play(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                ps.Simulate();
-                ps.m_state.m_bPlaying = ps.m_state.m_bEmitting = true;
-                ps.m_state.m_fPlayTime = 0f;
             }
         }
 
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
         {
-            foreach (var ps in Systems(withChildren))
+            foreach (ParticleSystem ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
             {
                 ps.Simulate();
                 ps.m_state.m_bEmitting = false;
@@ -166,7 +134,6 @@ namespace UnityEngine
                 {
                     ps.m_state.m_particles.Clear();
                 }
-                ps.m_state.m_bPlaying = ps.m_state.m_particles.Count > 0;
             }
         }
 
@@ -216,7 +183,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float volume { get; set; } = 1f;
 
         public bool isPlaying
         {
@@ -248,11 +214,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { m_params[name] = value; }
         public void SetFloat(string name, float value) { m_params[name] = value; }
 
-        /// <summary>
-        /// Also answers for a trigger: whether it is set.
-        /// </summary>
-        public bool GetBool(string name) { object o; return m_params.TryGetValue(name, out o) && o is bool && (bool)o; }
         public int GetInteger(string name) { object o; return m_params.TryGetValue(name, out o) && o is int ? (int)o : 0; }
-        public float GetFloat(string name) { object o; return m_params.TryGetValue(name, out o) && o is float ? (float)o : 0f; }
     }
 }

@@ -35,17 +35,6 @@ namespace UnityEngine
             name = shader != null ? shader.name : "";
         }
 
-        /// <summary>
-        /// A copy of the source's shader, colours and texture offsets.
-        /// </summary>
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            m_colors = new Dictionary<string, Color>(source.m_colors);
-            m_offsets = new Dictionary<string, Vector2>(source.m_offsets);
-        }
-
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         public void SetColor(string name, Color value) { m_colors[name] = value; }
@@ -74,12 +63,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] Material[] m_materials = new Material[0];
-        [SerializeField] bool m_bEnabled = true;
-
-        public bool enabled { get { return m_bEnabled; } set { m_bEnabled = value; } }
-
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 
         public Material material
         {
@@ -111,16 +94,8 @@ namespace UnityEngine
         [SerializeField] Vector3[] m_positions = new Vector3[2];
 
         public float widthMultiplier { get; set; } = 1f;
-        public bool useWorldSpace { get; set; } = true;
-
-        public int positionCount
-        {
-            get { return m_positions.Length; }
-            set { System.Array.Resize(ref m_positions, value); }
-        }
 
         public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_positions[index]; }
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture : Object
     {
@@ -34,8 +34,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public int depth { get; private set; }
-
         /// <summary>
         /// Where ReadPixels reads from; null means the screen.
         /// </summary>
@@ -43,24 +41,18 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth) : base(width, height)
         {
-            this.depth = depth;
         }
     }
 
     public sealed class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; }
-
         /// <summary>
         /// Counts Apply calls (the engine's upload to the graphics card).
         /// </summary>
         public uint updateCount { get; private set; }
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : base(width, height)
         {
-            format = textureFormat;
         }
 
         /// <summary>
@@ -96,12 +88,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// An 8-bit PNG (RGB for RGB24, else RGBA), top row first.
+        /// An 8-bit RGB PNG (the one format, RGB24), top row first.
         /// </summary>
         public byte[] EncodeToPNG()
         {
-            bool bAlpha = format != TextureFormat.RGB24;
-            int iBpp = bAlpha ? 4 : 3;
             var raw = new MemoryStream();
             for (int y = height - 1; y >= 0; y--)
             {
@@ -112,10 +102,6 @@ namespace UnityEngine
                     raw.WriteByte(c.r);
                     raw.WriteByte(c.g);
                     raw.WriteByte(c.b);
-                    if (bAlpha)
-                    {
-                        raw.WriteByte(c.a);
-                    }
                 }
             }
             var zipped = new MemoryStream();
@@ -130,7 +116,7 @@ namespace UnityEngine
             BigEndian(ihdr, 0, (uint)width);
             BigEndian(ihdr, 4, (uint)height);
             ihdr[8] = 8;
-            ihdr[9] = (byte)(bAlpha ? 6 : 2);
+            ihdr[9] = 2;
             Chunk(png, "IHDR", ihdr);
             Chunk(png, "IDAT", zipped.ToArray());
             Chunk(png, "IEND", new byte[0]);

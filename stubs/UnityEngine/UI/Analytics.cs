@@ -1,23 +1,19 @@
 // Stand-in for Unity Analytics (UnityEngine.Analytics): custom events are written to the console.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
-
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string customEventName)
+        public static void CustomEvent(string customEventName)
         {
-            return CustomEvent(customEventName, null);
+            CustomEvent(customEventName, null);
         }
 
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            string strData = eventData == null ? "" : string.Join(", ", eventData.Select(kv => kv.Key + "=" + kv.Value));
+            string strData = eventData == null ? "" : StandIn.Join(eventData);
             System.Console.WriteLine("[Analytics] " + customEventName + (strData.Length > 0 ? " {" + strData + "}" : ""));
-            return AnalyticsResult.Ok;
         }
     }
 }

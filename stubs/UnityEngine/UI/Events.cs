@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
@@ -14,14 +13,6 @@ namespace UnityEngine.Events
         {
             m_listeners.Clear();
         }
-
-        /// <summary>
-        /// Listeners are called on a copy, so one added or removed during the call takes effect from the next call.
-        /// </summary>
-        protected System.Delegate[] Snapshot()
-        {
-            return m_listeners.ToArray();
-        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -29,25 +20,14 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
 
+        /// <summary>
+        /// Listeners are called on a copy, so one added or removed during the call takes effect from the next call.
+        /// </summary>
         public void Invoke()
         {
-            foreach (UnityAction call in Snapshot())
+            foreach (UnityAction call in m_listeners.ToArray())
             {
                 call();
-            }
-        }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) { m_listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in Snapshot())
-            {
-                call(arg0);
             }
         }
     }

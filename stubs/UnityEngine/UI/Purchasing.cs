@@ -12,15 +12,12 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public ProductType type { get; private set; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
-        public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
     }
 
     public class Product
@@ -30,7 +27,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -83,7 +79,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            m_products.Add(new ProductDefinition(id, type));
+            m_products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -125,9 +121,7 @@ namespace UnityEngine.Purchasing
             bool bKnown = s_catalogue.TryGetValue(def.id, out dPrice);
             var meta = new ProductMetadata
             {
-                localizedPrice = dPrice,
                 localizedPriceString = bKnown ? dPrice.ToString(System.Globalization.CultureInfo.InvariantCulture) + " USD" : string.Empty,
-                isoCurrencyCode = bKnown ? "USD" : string.Empty,
             };
             return new Product { definition = def, metadata = meta, availableToPurchase = bKnown };
         }

@@ -1,4 +1,7 @@
-// Helper of the SDK stand-ins (ads, billing, sign-in): runs a callback once on the next EngineHost frame, as an SDK answers asynchronously.
+// Helper of the SDK stand-ins (ads, billing, sign-in, analytics): runs a callback once on the next EngineHost frame, as an SDK answers asynchronously; formats event data for the console.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
     internal static class StandIn
@@ -19,6 +22,14 @@ namespace UnityEngine
                 }
             };
             EngineHost.OnFrame += hook;
+        }
+
+        /// <summary>
+        /// "key=value, ..." of an event's data.
+        /// </summary>
+        public static string Join(IEnumerable<KeyValuePair<string, object>> values)
+        {
+            return string.Join(", ", values.Select(kv => kv.Key + "=" + kv.Value));
         }
     }
 }

@@ -59,12 +59,9 @@ namespace UI.MechSetup
             {
                 Destroy(m_view.gameObject);
             }
-            foreach (Core.Weapon.WeaponSlot mount in m_owner.Mech.m_weaponSlots)
+            Core.Weapon.WeaponSlot mount = m_owner.Mech.GetWeaponSlot((int)m_slotType);
+            if (mount != null)
             {
-                if (mount.Type != m_slotType)
-                {
-                    continue;
-                }
                 m_view = Instantiate(weapon.m_viewPref, mount.transform);
                 m_view.transform.localPosition = Vector3.zero;
                 m_view.transform.localRotation = Quaternion.identity;
@@ -72,7 +69,6 @@ namespace UI.MechSetup
                 {
                     r.material = m_owner.MechMaterial;
                 }
-                break;
             }
         }
     }

@@ -6,10 +6,6 @@ namespace MMO.Common.Mathv
         public float y;
         public float z;
 
-        public Vec3()
-        {
-        }
-
         public Vec3(float fX, float fY, float fZ)
         {
             x = fX;
@@ -27,10 +23,6 @@ namespace MMO.Common.Mathv
         public float y;
         public float z;
         public float w;
-
-        public Vec4()
-        {
-        }
 
         public Vec4(float fX, float fY, float fZ, float fW)
         {

@@ -18,17 +18,10 @@ namespace MMO.Common.Operations
     /// </summary>
     public enum EUpgradeType
     {
-        TOWER,
-        GUN,
-        ARMOR,
-        ENGINE,
-        TRACK
     }
 
     public enum EChatMessageType
     {
-        MESSAGE,
-        SYSTEM
     }
 
     /// <summary>
