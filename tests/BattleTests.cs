@@ -114,6 +114,12 @@ public class BattleTests
         Input.SetAxis("Horizontal", 1);
         Assert.True(Host.RunUntil(() => Sv(player.Item).Hp < (int)Sv(player.Item).m_props["hp.max"], 600));
         Input.SetAxis("Horizontal", 0);
+
+        // Beyond the server's view range the bot is hidden, and within it shown again.
+        Host.GameServer.ViewRange = 0.5f;
+        Assert.True(Host.RunUntil(() => !bot.gameObject.activeSelf, 20));
+        Host.GameServer.ViewRange = 1000;
+        Assert.True(Host.RunUntil(() => bot.gameObject.activeSelf, 20));
     }
 
     [Fact]
