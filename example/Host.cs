@@ -196,13 +196,13 @@ namespace Example
 
         /// <summary>
         /// Calls "Component.Method" on the live component (or a static method of any type) with the arguments
-        /// parsed to its parameters; parameters left out take their defaults.
+        /// parsed to its parameters; parameters left out take their defaults. Only the game's own non-public methods are reached.
         /// </summary>
         public static object Call(string strTarget, params string[] arArgs)
         {
             int iDot = strTarget.LastIndexOf('.');
             Type type = TypeOf(strTarget.Substring(0, iDot));
-            MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+            MethodInfo m = type.GetMethods(BindingFlags.Public | (IsGame(type) ? BindingFlags.NonPublic : 0) | BindingFlags.Instance | BindingFlags.Static)
                 .Where(mi => mi.Name == strTarget.Substring(iDot + 1))
                 .First(mi => mi.GetParameters().Length >= arArgs.Length && mi.GetParameters().Skip(arArgs.Length).All(p => p.HasDefaultValue));
             object target = m.IsStatic ? null : Get(type) ?? throw new ArgumentException("No live " + type.Name);

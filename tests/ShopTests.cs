@@ -68,6 +68,8 @@ public class ShopTests
         Host.Run(1);
         Assert.Equal("0.99 USD", Host.Find("gold_small/price").GetComponent<Text>().text);
         Assert.Equal("9.99 USD", Host.Find("gold_large/price").GetComponent<Text>().text);
+        // The host's commands can't reach the store's test setter.
+        Host.Exec("call UnityEngine.Purchasing.StandardPurchasingModule.AnswerPaidForTests 1");
         Host.Press("gold_small/OnPressBuy");
         Host.Run(3);
         Assert.False(Shown("BuyCoinsDlg(Clone)"));

@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements, legacy API): no ad is ever shown; it reports a finished ad only when a test sets TestResult.
+// Stand-in for Unity Ads (UnityEngine.Advertisements, legacy API): no ad is ever shown; it reports a finished ad only when a test sets TestResult, which only the tests' assembly sees.
 namespace UnityEngine.Advertisements
 {
     public enum ShowResult { Failed, Skipped, Finished }
@@ -13,7 +13,7 @@ namespace UnityEngine.Advertisements
         /// <summary>
         /// Test setter: the result every Show reports. Failed (the default) also makes IsReady false.
         /// </summary>
-        public static ShowResult TestResult = ShowResult.Failed;
+        internal static ShowResult TestResult = ShowResult.Failed;
 
         public static bool IsReady(string placementId)
         {

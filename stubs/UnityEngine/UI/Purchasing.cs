@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store with its own price catalogue that answers on the next frame and declines every payment unless a test calls StandardPurchasingModule.AnswerPaidForTests(true).
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store with its own price catalogue that answers on the next frame and declines every payment unless a test calls StandardPurchasingModule.AnswerPaidForTests(true), which only the tests' assembly sees.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -68,7 +68,7 @@ namespace UnityEngine.Purchasing
         /// <summary>
         /// Test setter: true makes the store answer purchases paid (through ProcessPurchase); false (the default) declines them.
         /// </summary>
-        public static void AnswerPaidForTests(bool bPaid) { s_bAnswerPaid = bPaid; }
+        internal static void AnswerPaidForTests(bool bPaid) { s_bAnswerPaid = bPaid; }
     }
 
     public class ConfigurationBuilder
