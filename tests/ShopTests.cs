@@ -365,9 +365,14 @@ public class ShopTests
         var badge = Host.Get<ActiveIfNotReadMsg>();
         Host.Run(7);
         Assert.False(badge.m_content.gameObject.activeSelf);
-        Rc.NotReadedMessages.Add(new MMO.Client.Unity.Reseption.SChatMessage());
+        // The banned writer's message does not reach the channel; another player's does, and stays unread.
+        Host.Exec("server reception WriteChat 3 Player9 spam");
+        Host.Run(7);
+        Assert.False(badge.m_content.gameObject.activeSelf);
+        Host.Exec("server reception WriteChat 3 Player8 \"hello there\"");
         Host.Run(7);
         Assert.True(badge.m_content.gameObject.activeSelf);
+        Assert.Equal("hello there", Assert.Single(Rc.NotReadedMessages).m_strMessage);
         Rc.NotReadedMessages.Clear();
         Host.Run(7);
         Assert.False(badge.m_content.gameObject.activeSelf);

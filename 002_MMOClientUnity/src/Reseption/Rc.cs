@@ -10,8 +10,8 @@ using UnityEngine;
 namespace MMO.Client.Unity.Reseption
 {
     /// <summary>
-    /// Reception client: logs in, keeps the account, group and rewards the server reports, and
-    /// raises the matchmaking answer. Reseption.RcClient creates it and services it each frame.
+    /// Reception client: logs in, keeps the account, group, rewards and unread chat messages the
+    /// server reports, and raises the matchmaking answer. Reseption.RcClient creates it and services it each frame.
     /// </summary>
     public class Rc : PeerClient
     {
@@ -149,6 +149,9 @@ namespace MMO.Client.Unity.Reseption
             {
                 case ERcEventCode.AccountInfo:
                     SetAccount((Rc2Cl_AccountInfo)eventData[0]);
+                    break;
+                case ERcEventCode.ChatMessage:
+                    m_notReadedMessages.Add((SChatMessage)eventData[0]);
                     break;
                 case ERcEventCode.HaveReward:
                     {

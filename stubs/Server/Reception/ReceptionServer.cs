@@ -1,4 +1,4 @@
-// Stand-in for the reception server: accounts, groups, matchmaking, purchases, rewards, chat bans, top list and account linking, in-process.
+// Stand-in for the reception server: accounts, groups, matchmaking, purchases, rewards, chat messages and bans, top list and account linking, in-process.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -41,6 +41,7 @@ namespace Server.Reception
         private readonly List<List<Account>> m_groups = new List<List<Account>>();
         private readonly HashSet<Account> m_ready = new HashSet<Account>();
         private readonly Random m_random = new Random();
+        private int m_iLastMessageId;
         private const int NewAccountMoney = 1000;
         private static readonly JsonSerializerOptions s_json = new JsonSerializerOptions() { IncludeFields = true };
 
@@ -121,6 +122,28 @@ namespace Server.Reception
                     AddReward(account.m_id, Reseption.ERcReward.eRcReward_Default, row.m_golds, 0, row.m_xp);
                     AddReward(account.m_id, Reseption.ERcReward.eRcReward_Ads, row.m_golds, 0, row.m_xp);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Another player writes to a chat channel: every other logged-in client gets the message, unless the writer is banned
+        /// from that channel.
+        /// </summary>
+        public void WriteChat(int iChannelId, string strName, string strText)
+        {
+            if (m_data.m_bans.Any(b => b.m_channelId == iChannelId && b.m_userName == strName && b.m_until > DateTime.UtcNow))
+            {
+                return;
+            }
+            Account writer = m_data.m_accounts.Find(a => a.m_name == strName);
+            var message = new MMO.Client.Unity.Reseption.SChatMessage()
+            {
+                m_iAccId = writer != null ? writer.m_id : 0, m_iChannelId = iChannelId, m_strName = strName, m_strMessage = strText,
+                m_strTime = DateTime.UtcNow.ToString("HH:mm"), m_iMessageId = ++m_iLastMessageId
+            };
+            foreach (Session session in m_sessions.Where(s => s.m_account != null && s.m_account != writer))
+            {
+                session.Send(ERcEventCode.ChatMessage, message);
             }
         }
 

@@ -24,6 +24,7 @@ namespace MMO.Common.Operations
         AccountInfo = 1,
         ChangeGroupState,
         HaveReward,
-        JoinGame
+        JoinGame,
+        ChatMessage
     }
 }
