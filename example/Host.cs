@@ -117,16 +117,7 @@ namespace Example
 
         static IEnumerable<Transform> All()
         {
-            var stack = new Stack<Transform>(EngineHost.Roots.Select(go => go.transform).Reverse());
-            while (stack.Count > 0)
-            {
-                Transform t = stack.Pop();
-                yield return t;
-                for (int i = t.childCount - 1; i >= 0; i--)
-                {
-                    stack.Push(t.GetChild(i));
-                }
-            }
+            return EngineHost.Roots.SelectMany(EngineHost.Subtree).Select(go => go.transform);
         }
 
         static string PathTo(Transform t)

@@ -56,6 +56,14 @@ namespace Example
             { "OnPressBuyVip", "profile_buy_vip" }, { "OnPressSynchGooglePlay", "profile_sync_google_play" }, { "OnPressClose", "close" }
         };
         /// <summary>
+        /// Handlers wired to a button that their dialog shows and hides itself, with that button's field: the button carries
+        /// the handler, as the dialog's prefab wires it, and no second button is made.
+        /// </summary>
+        static readonly Dictionary<string, string> s_ownButtons = new Dictionary<string, string>()
+        {
+            { "OnStartBuy", "m_buyBtn" }, { "OnPressGetReward", "m_rewardBtn" }, { "OnPressHowRewardedAds", "m_rewardAdsBtn" }
+        };
+        /// <summary>
         /// Engine messages, which get no button.
         /// </summary>
         static readonly HashSet<string> s_messages = new HashSet<string>()
@@ -626,9 +634,20 @@ namespace Example
                         && c.transform.Find(m.Name) == null)
                     {
                         MethodInfo method = m;
-                        string strKey;
+                        string strKey, strField;
                         s_captions.TryGetValue(m.Name, out strKey);
-                        Btn(c.transform, m.Name, () => method.Invoke(c, method.GetParameters().Select(p => p.DefaultValue).ToArray()), strKey);
+                        UnityAction action = () => method.Invoke(c, method.GetParameters().Select(p => p.DefaultValue).ToArray());
+                        Button own = s_ownButtons.TryGetValue(m.Name, out strField) ? t.GetField(strField).GetValue(c) as Button : null;
+                        if (own != null)
+                        {
+                            own.gameObject.name = m.Name;
+                            own.onClick.AddListener(action);
+                            Label(own.transform, strKey);
+                        }
+                        else
+                        {
+                            Btn(c.transform, m.Name, action, strKey);
+                        }
                     }
                 }
             }

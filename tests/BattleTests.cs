@@ -76,6 +76,8 @@ public class BattleTests
         Spawn(player);
         Assert.False(setup.gameObject.activeInHierarchy);
         Assert.Equal(iWeapon, Sv(player.Item).m_slots[(int)ESlotType.BOTTOM_LEFT].m_weaponId);
+        // The choice is kept on the device for the next start.
+        Assert.Contains("mech_slot" + (int)ESlotType.BOTTOM_LEFT + "\ti\t" + iWeapon + "\n", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
     }
 
     [Fact]
@@ -118,8 +120,10 @@ public class BattleTests
         // Beyond the server's view range the bot is hidden, and within it shown again.
         Host.GameServer.ViewRange = 0.5f;
         Assert.True(Host.RunUntil(() => !bot.gameObject.activeSelf, 20));
+        Assert.False(bot.Lable.gameObject.activeSelf);
         Host.GameServer.ViewRange = 1000;
         Assert.True(Host.RunUntil(() => bot.gameObject.activeSelf, 20));
+        Assert.True(bot.Lable.gameObject.activeSelf);
     }
 
     [Fact]
@@ -168,6 +172,8 @@ public class BattleTests
         Assert.True(hud.m_bulletsCount.fillAmount < 1 && hud.m_cooldown.fillAmount > 0);
         // The server's bullet cast: the muzzle flash on that slot.
         Assert.NotNull(w.transform.parent.GetComponentInChildren<WeaponViewEffect>());
+        // A new flash starts afresh: no more particles than its first frames emit.
+        Assert.True(w.transform.parent.GetComponentInChildren<WeaponViewEffect>().m_particles[0].particleCount < 5);
         // EndFire within 0.5 s is ignored unless from the server.
         Assert.True(w.IsInFire);
         Host.Run(20);
@@ -336,6 +342,7 @@ public class BattleTests
         Player player = Battle("Domination1");
         Host.GameServer.CaptureTime = 1;
         Spawn(player);
+        Assert.All(new[] { "FriendScore", "EnemyScore" }, s => Assert.Equal("0", Host.Find(s).GetComponent<TeamScoreProgressView>().m_cout.text));
         var viewA = Host.Find("DominationPointView A").GetComponent<DominationPointView>();
         var viewC = Host.Find("DominationPointView C").GetComponent<DominationPointView>();
         Assert.Equal("A", viewA.m_pointName.text);

@@ -62,8 +62,7 @@ public class MenuTests
         GameObject go;
         var align = Make<AlignToDir>(out go);
         var ps = align.GetComponent<ParticleSystem>();
-        var main = ps.main;
-        main.playOnAwake = false;
+        ps.Stop(false);
         align.m_particlesSystem = ps;
         align.m_addYrotation = 10;
         go.SetActive(true);
@@ -86,8 +85,7 @@ public class MenuTests
         arAudio[0].clip = Clip("a", 0.01f);
         arAudio[1].clip = Clip("b", 0.01f);
         ps = sound.m_particles = go.GetComponent<ParticleSystem>();
-        main = ps.main;
-        main.playOnAwake = false;
+        ps.Stop(false);
         go.SetActive(true);
         var played = new List<string>();
         foreach (int iCount in new[] { 3, 3, 2, 2, 1, 0 })

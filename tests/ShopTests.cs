@@ -138,6 +138,8 @@ public class ShopTests
 
         Mine.m_money = 100000;
         Host.Press("OnStartBuy");
+        // The dialog hides its button while the thimbles mix: a second press charges nothing.
+        Host.Press("OnStartBuy");
         Host.Click("Thimble1");
         Host.Run(75);
         Host.Click("Thimble2");

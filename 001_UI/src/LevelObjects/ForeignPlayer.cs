@@ -409,6 +409,10 @@ namespace LevelObjects
 
         private void Item_VisibilityChanged(MMO.Client.Unity.Item item, bool bIsVisible)
         {
+            if (m_uiView != null)
+            {
+                m_uiView.gameObject.SetActive(bIsVisible && m_eState == EItemStates.Alive);
+            }
             gameObject.SetActive(bIsVisible);
         }
 

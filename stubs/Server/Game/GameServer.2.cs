@@ -127,7 +127,7 @@ namespace Server.Game
             slot.m_fLastAttack = Time.time;
             response.m_bulletsCount = --slot.m_bullets;
             StaticData.bullet bullet = StaticDb.Instance.bullet[weapon.bullet_id.Value];
-            SendAll(EGameEventCode.BulletCast, new Sv2Cl_BulletCast() { m_itemId = shooter.m_id, m_slotId = iSlot, m_weaponId = iWeaponId, m_bulletId = bullet.id.Value, m_from = V(vFrom), m_dir = V(vDir) }, null);
+            SendAll(EGameEventCode.BulletCast, new Sv2Cl_BulletCast() { m_itemId = shooter.m_id, m_slotId = iSlot, m_weaponId = iWeaponId, m_bulletId = bullet.id.Value, m_from = NetGame.ToVec3(vFrom), m_dir = NetGame.ToVec3(vDir) }, null);
             if (bullet.bullet_type_id.Value == BulletRay)
             {
                 slot.m_iRayShots++;
@@ -266,10 +266,10 @@ namespace Server.Game
             bot.m_fRot = Mathf.Atan2(vTo.x, vTo.z) * Mathf.Rad2Deg;
             if (Time.time < bot.m_fNextBotSend) return;
             bot.m_fNextBotSend = Time.time + 0.25f;
-            SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = bot.m_id, m_pos = V(bot.m_pos), m_bMove = true, m_fSvVelX = vVel.x, m_fSvVelY = vVel.z }, null);
+            SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = bot.m_id, m_pos = NetGame.ToVec3(bot.m_pos), m_bMove = true, m_fSvVelX = vVel.x, m_fSvVelY = vVel.z }, null);
             ServerItem enemy = m_items.Values.Where(x => IsEnemy(bot, x)).OrderBy(x => Vector3.Distance(x.m_pos, bot.m_pos)).FirstOrDefault();
             // A look point is along the turret's forward, whose barrels point along its -right (as Player sends it).
-            if (enemy != null) SendAll(EGameEventCode.ItemLookTo, new Sv2Cl_ItemLookTo() { m_itemId = bot.m_id, m_point = V(bot.m_pos + Quaternion.Euler(0, 90, 0) * (enemy.m_pos - bot.m_pos)) }, null);
+            if (enemy != null) SendAll(EGameEventCode.ItemLookTo, new Sv2Cl_ItemLookTo() { m_itemId = bot.m_id, m_point = NetGame.ToVec3(bot.m_pos + Quaternion.Euler(0, 90, 0) * (enemy.m_pos - bot.m_pos)) }, null);
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace Server.Game
                     {
                         Ops.TryAttack.Request attack = (Ops.TryAttack.Request)data;
                         Ops.TryAttack.Response response = new Ops.TryAttack.Response();
-                        response.m_bSuccess = attack.m_itemId == me.m_id && Attack(me, attack.m_slotId, attack.m_weaponId, V(attack.m_from), V(attack.m_to), attack.m_targetId, response);
+                        response.m_bSuccess = attack.m_itemId == me.m_id && Attack(me, attack.m_slotId, attack.m_weaponId, NetGame.ToVector3(attack.m_from), NetGame.ToVector3(attack.m_to), attack.m_targetId, response);
                         Answer(c, request, EOpRet.SUCCESS, response);
                         break;
                     }
@@ -201,7 +201,7 @@ namespace Server.Game
         {
             ServerItem me = c.m_avatar;
             if (me.m_state != EItemStates.Active) return EOpRet.WRONG_STATE;
-            me.m_pos = V(data.m_pos);
+            me.m_pos = NetGame.ToVector3(data.m_pos);
             SendAll(EGameEventCode.ItemMoved, new ItemMoved() { m_itemId = me.m_id, m_pos = data.m_pos, m_bMove = data.m_bMove, m_fSvVelX = data.m_vel.x, m_fSvVelY = data.m_vel.y }, c);
             return EOpRet.SUCCESS;
         }
@@ -226,7 +226,7 @@ namespace Server.Game
             slot.m_iRayShots--;
             ServerItem target;
             if (!m_items.TryGetValue(data.m_targetId, out target) || !IsEnemy(me, target)) return EOpRet.NOT_FOUND;
-            Explode(me, StaticDb.Instance.bullet[StaticDb.Instance.weapon[data.m_weaponId].bullet_id.Value], V(data.m_pos), target);
+            Explode(me, StaticDb.Instance.bullet[StaticDb.Instance.weapon[data.m_weaponId].bullet_id.Value], NetGame.ToVector3(data.m_pos), target);
             return EOpRet.SUCCESS;
         }
 
@@ -239,8 +239,8 @@ namespace Server.Game
             if (!m_items.TryGetValue(data.m_itemId, out bot) || !bot.m_bAi) return EOpRet.NOT_FOUND;
             int iSlot = System.Array.FindIndex(bot.m_slots, x => x.m_weaponId >= 0);
             if (iSlot < 0) return EOpRet.FAIL;
-            Vector3 vFrom = V(data.m_from);
-            bool bShot = Attack(bot, iSlot, bot.m_slots[iSlot].m_weaponId, vFrom, (V(data.m_to) - vFrom).normalized, -1, new Ops.TryAttack.Response());
+            Vector3 vFrom = NetGame.ToVector3(data.m_from);
+            bool bShot = Attack(bot, iSlot, bot.m_slots[iSlot].m_weaponId, vFrom, (NetGame.ToVector3(data.m_to) - vFrom).normalized, -1, new Ops.TryAttack.Response());
             return bShot ? EOpRet.SUCCESS : EOpRet.FAIL;
         }
 
@@ -317,7 +317,7 @@ namespace Server.Game
 
         private Sv2Cl_ItemData ItemData(ServerItem item)
         {
-            return new Sv2Cl_ItemData() { m_itemId = item.m_id, m_state = (byte)item.m_state, m_pos = V(item.m_pos), m_fRot = item.m_fRot, m_bAiUser = item.m_bAi, m_properties = new Dictionary<string, object>(item.m_props) };
+            return new Sv2Cl_ItemData() { m_itemId = item.m_id, m_state = (byte)item.m_state, m_pos = NetGame.ToVec3(item.m_pos), m_fRot = item.m_fRot, m_bAiUser = item.m_bAi, m_properties = new Dictionary<string, object>(item.m_props) };
         }
 
         private void SetProp(ServerItem item, string strName, object value, bool bSend)
@@ -329,7 +329,7 @@ namespace Server.Game
         private void SetState(ServerItem item, EItemStates eState)
         {
             item.m_state = eState;
-            SendAll(EGameEventCode.ItemState, new Sv2Cl_ItemState() { m_itemId = item.m_id, m_state = (byte)eState, m_pos = V(item.m_pos), m_fRot = item.m_fRot }, null);
+            SendAll(EGameEventCode.ItemState, new Sv2Cl_ItemState() { m_itemId = item.m_id, m_state = (byte)eState, m_pos = NetGame.ToVec3(item.m_pos), m_fRot = item.m_fRot }, null);
         }
 
         private void SetSceneProp(int iId, string strName, object value)
@@ -342,16 +342,6 @@ namespace Server.Game
         {
             m_rules[strName] = value;
             SendAll(EGameEventCode.Rules, new Sv2Cl_Rules() { m_name = strName, m_value = value }, null);
-        }
-
-        private static Vector3 V(Vec3 v)
-        {
-            return new Vector3(v.x, v.y, v.z);
-        }
-
-        private static Vec3 V(Vector3 v)
-        {
-            return new Vec3(v.x, v.y, v.z);
         }
         #endregion
     }

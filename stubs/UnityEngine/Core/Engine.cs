@@ -39,6 +39,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The object and every object below it, depth first, inactive ones too.</summary>
+        public static IEnumerable<GameObject> Subtree(GameObject root) { return Engine.Subtree(root); }
+
         /// <summary>Makes a root object a prefab, as an asset is in Unity: not in the scene (no messages, not in Roots, kept across loads); Instantiate gives live clones.
         /// Mark it before adding components so that none of them wakes.</summary>
         public static GameObject MakePrefab(GameObject go)

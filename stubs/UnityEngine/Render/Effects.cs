@@ -30,7 +30,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) { m_ps = ps; }
 
             public float duration { get { return m_ps.m_fDuration; } }
-            public bool playOnAwake { get { return m_ps.m_bPlayOnAwake; } set { m_ps.m_bPlayOnAwake = value; } }
             public MinMaxCurve startSpeed { get { return m_ps.m_fStartSpeed; } set { m_ps.m_fStartSpeed = value.constant; } }
 
             /// <summary>
@@ -69,7 +68,7 @@ namespace UnityEngine
             public float m_fSimTime = Time.time, m_fToEmit;
         }
 
-        readonly State m_state = new State();
+        [System.NonSerialized] readonly State m_state = new State();
 
         public MainModule main { get { return new MainModule(this); } }
         public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }

@@ -99,7 +99,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// An image asset known by its name (the host creates them with new Sprite { name = ... }).
+    /// An image asset known by its name (the host creates them by reflection and names them).
     /// </summary>
     public sealed class Sprite : Object { }
 

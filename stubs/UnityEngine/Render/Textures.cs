@@ -46,11 +46,6 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        /// <summary>
-        /// Counts Apply calls (the engine's upload to the graphics card).
-        /// </summary>
-        public uint updateCount { get; private set; }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : base(width, height)
         {
         }
@@ -82,9 +77,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The engine's upload to the graphics card; nothing is drawn here.
+        /// </summary>
         public void Apply()
         {
-            updateCount++;
         }
 
         /// <summary>

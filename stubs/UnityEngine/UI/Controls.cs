@@ -26,9 +26,6 @@ namespace UnityEngine.UI
         public Graphic targetGraphic { get; set; }
         public Image image { get { return targetGraphic as Image; } }
 
-        protected bool isPointerDown { get; private set; }
-        protected bool isPointerInside { get; private set; }
-
         /// <summary>
         /// Interactable itself and not blocked by a CanvasGroup on it or above it, as the engine decides.
         /// </summary>
@@ -51,24 +48,11 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                isPointerDown = true;
-            }
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                isPointerDown = false;
-            }
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+        // The pointer handlers keep no state here: the game's overrides call them and nothing reads it.
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
     public class Button : Selectable

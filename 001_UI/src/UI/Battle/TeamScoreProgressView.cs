@@ -33,6 +33,8 @@ namespace UI.Battle
         {
             Game.Instance.OnConnectPlayer += OnConnectPlayer;
             Game.Instance.onGameRulesPropertyChanged += OnGameRulesPropertyChanged;
+            // The avatar may have connected before this view existed.
+            Game.Instance.WaitPlayerConnected(OnConnectPlayer);
         }
 
         void OnDestroy()

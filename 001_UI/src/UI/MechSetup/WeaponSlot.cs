@@ -52,6 +52,7 @@ namespace UI.MechSetup
         {
             WeaponDbId = iWeaponDbId;
             LocalStorage.Instance.m_mechSlots[(int)m_slotType] = iWeaponDbId;
+            LocalStorage.Instance.Save();
             WeaponController weapon = Factory.Instance.m_weapons[iWeaponDbId];
             m_icon.sprite = weapon.m_icon;
 
