@@ -115,9 +115,11 @@ namespace UnityEngine
                 m_state.m_fToEmit += m_fRate * fDt;
                 for (; m_state.m_fToEmit >= 1f; m_state.m_fToEmit -= 1f)
                 {
-                    if (m_state.m_particles.Count < m_iMaxParticles)
+                    // A particle born earlier in this step has aged since, and one older than its lifetime is gone.
+                    float fAge = (m_state.m_fToEmit - 1f) / m_fRate;
+                    if (m_state.m_particles.Count < m_iMaxParticles && fAge < m_fStartLifetime)
                     {
-                        m_state.m_particles.Add(new Particle { velocity = transform.forward * m_fStartSpeed, remainingLifetime = m_fStartLifetime });
+                        m_state.m_particles.Add(new Particle { velocity = transform.forward * m_fStartSpeed, remainingLifetime = m_fStartLifetime - fAge });
                     }
                 }
             }
