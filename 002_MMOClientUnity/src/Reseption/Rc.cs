@@ -11,7 +11,8 @@ namespace MMO.Client.Unity.Reseption
 {
     /// <summary>
     /// Reception client: logs in, keeps the account, group, rewards and unread chat messages the
-    /// server reports, and raises the matchmaking answer. Reseption.RcClient creates it and services it each frame.
+    /// server reports, and raises the matchmaking answer. Reseption.RcClient creates it and
+    /// services it each frame.
     /// </summary>
     public class Rc : PeerClient
     {

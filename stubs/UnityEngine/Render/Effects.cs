@@ -50,7 +50,6 @@ namespace UnityEngine
         }
 
         [SerializeField] float m_fDuration = 5f;
-        [SerializeField] bool m_bPlayOnAwake = true;
         [SerializeField] int m_iMaxParticles = 1000;
         [SerializeField] float m_fStartLifetime = 5f;
         [SerializeField] float m_fStartSpeed = 5f;
@@ -64,7 +63,7 @@ namespace UnityEngine
         sealed class State
         {
             public readonly List<Particle> m_particles = new List<Particle>();
-            public bool m_bBegun, m_bEmitting;
+            public bool m_bEmitting = true;
             public float m_fSimTime = Time.time, m_fToEmit;
         }
 
@@ -81,16 +80,11 @@ namespace UnityEngine
         public int particleCount { get { Simulate(); return m_state.m_particles.Count; } }
 
         /// <summary>
-        /// Brings the particles up to Time.time: they age, and while it emits new ones are born at the rate. A system set to play on awake
-        /// emits from its creation (it loops); an inactive object's system stands still.
+        /// Brings the particles up to Time.time: they age, and while it emits new ones are born at the rate. A system
+        /// emits from its creation until stopped (it plays on awake and loops); an inactive object's system stands still.
         /// </summary>
         void Simulate()
         {
-            if (!m_state.m_bBegun)
-            {
-                m_state.m_bBegun = true;
-                m_state.m_bEmitting = m_bPlayOnAwake;
-            }
             float fDt = Time.time - m_state.m_fSimTime;
             m_state.m_fSimTime = Time.time;
             if (fDt <= 0f || !gameObject.activeInHierarchy)
