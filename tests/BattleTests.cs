@@ -52,18 +52,28 @@ public class BattleTests
         Player player = Battle();
         var setup = Host.Get<SetupWeapons>();
         Assert.True(setup.gameObject.activeInHierarchy);
+        int iEnds = 0;
+        setup.m_mechView.m_onEnd.AddListener(() => iEnds++);
         Assert.True(Host.Press("Slot BOTTOM_LEFT/OnPressChangeSlot"));
         Host.Run(2);
         var select = Host.Get<SelectSlotWeapon>();
         Assert.True(select.gameObject.activeInHierarchy);
         var arItems = select.m_content.GetComponentsInChildren<WeaponsListItem>();
         Assert.All(arItems, x => Assert.False(StaticDb.Instance.weapon[x.WeaponDbId].is_alt.Value));
+        // Dragged past the first item, the list eases back.
+        select.m_list.horizontalNormalizedPosition = -1;
+        Host.Run(2);
+        Assert.True(select.m_list.horizontalNormalizedPosition > -1);
         select.OnClickVehicleList(arItems.Length - 1);
         Host.Run(2);
         int iWeapon = arItems.Last().WeaponDbId;
         Assert.Equal(iWeapon, Host.Find("Slot BOTTOM_LEFT").GetComponent<UI.MechSetup.WeaponSlot>().WeaponDbId);
         Assert.Equal(StaticDb.Instance.weapon[iWeapon].name.Value, select.m_infoView.m_name.text);
         Assert.Contains(select.m_infoView.m_params, p => p.m_value.text.Length > 0);
+        // Closed while the mech view still slides: the slide turns back and ends once.
+        Assert.True(Host.Press("OnCloseChangeSlotDlg"));
+        Host.Run(60);
+        Assert.Equal(1, iEnds);
 
         // An unknown mech: the server refuses the spawn and the dialog stays.
         setup.CurrMechId = 999;
@@ -116,6 +126,16 @@ public class BattleTests
         Input.SetAxis("Horizontal", 1);
         Assert.True(Host.RunUntil(() => Sv(player.Item).Hp < (int)Sv(player.Item).m_props["hp.max"], 600));
         Input.SetAxis("Horizontal", 0);
+        // A wall between them on the "MapCell" layer: the bot holds its fire.
+        var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+        wall.gameObject.layer = LayerMask.NameToLayer("MapCell");
+        wall.size = new Vector3(1, 20, 200);
+        wall.transform.position = new Vector3((player.transform.position.x + bot.transform.position.x) / 2, 0, 0);
+        Host.Run(30);
+        int iHp = Sv(player.Item).Hp;
+        Host.Run(90);
+        Assert.Equal(iHp, Sv(player.Item).Hp);
+        UnityEngine.Object.Destroy(wall.gameObject);
 
         // Beyond the server's view range the bot is hidden, and within it shown again.
         Host.GameServer.ViewRange = 0.5f;
@@ -124,6 +144,12 @@ public class BattleTests
         Host.GameServer.ViewRange = 1000;
         Assert.True(Host.RunUntil(() => bot.gameObject.activeSelf, 20));
         Assert.True(bot.Lable.gameObject.activeSelf);
+
+        // The view gone, its item no longer calls it.
+        var botItem = (MMO.Client.Unity.Items.AvatarItem)bot.Item;
+        UnityEngine.Object.Destroy(bot.gameObject);
+        Host.Run(1);
+        Assert.Null(botItem.onChangeWeapon);
     }
 
     [Fact]
@@ -300,6 +326,10 @@ public class BattleTests
         Assert.True(reward.m_view.gameObject.activeSelf);
         Assert.Equal("5", reward.m_rewardMoney.text);
         Assert.Equal("10", reward.m_bonusMoney.text);
+        // A skipped ad leaves the plain reward to claim.
+        Advertisement.TestResult = ShowResult.Skipped;
+        Assert.True(Host.Press("OnPressHowRewardedAds"));
+        Host.Run(2);
         Advertisement.TestResult = ShowResult.Failed;
         var account = Host.Reception.Accounts.Single();
         int iMoney = account.m_money;
@@ -325,10 +355,13 @@ public class BattleTests
         Assert.Equal(iMoney + 7, account.m_money);
         Assert.Equal("", PlayerPrefs.GetString("reward", ""));
 
-        // Watched, but the claim never confirmed: sent again on the next start.
+        // Watched, but the claim never confirmed: sent again on the next start, and kept while unanswered.
         string strToken = Host.Reception.AddReward(account.m_id, Reseption.ERcReward.eRcReward_Ads, 20, 0, 0);
         PlayerPrefs.SetString("reward", strToken);
         PlayerPrefs.Save();
+        Reseption.RcClient.Instance.Disconnect();
+        Host.Call("RewardEndGameDlg.TryShowView");
+        Assert.Equal(strToken, PlayerPrefs.GetString("reward", ""));
         Advertisement.TestResult = ShowResult.Failed;
         Assert.True(Host.Start(arSettings));
         Host.Run(3);

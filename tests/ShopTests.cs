@@ -203,6 +203,17 @@ public class ShopTests
         Host.Press("OnPressPrevMech");
         steps.Add(screen.SelectedVehicle);
         Assert.Equal(new[] { 1, 2, 3, 5, 0, 5 }, steps);
+        // The first mech hidden: from the last, next wraps past it.
+        StaticDb.Instance.vehicle[0].show_in_game.Value = 0;
+        try
+        {
+            Host.Press("OnPressNextMech");
+            Assert.Equal(1, screen.SelectedVehicle);
+        }
+        finally
+        {
+            StaticDb.Instance.vehicle[0].show_in_game.Value = 1;
+        }
 
         Host.Exec("slide m_primaryColor/m_changeR 0.5");
         Host.Run(2);
@@ -293,6 +304,10 @@ public class ShopTests
 
         Host.Press("ProfileBtn");
         Host.Press("OnPressSynchGooglePlay");
+        // Pressed again while signing in: one handler waits.
+        Host.Press("OnPressSynchGooglePlay");
+        var connected = (Delegate)typeof(UM_GameServiceManager).GetField("OnPlayerConnected", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Single(connected.GetInvocationList());
         Host.Run(3);
         Assert.True(profile.m_googleOk.gameObject.activeSelf);
         Assert.False(profile.m_selectAccountDlg.gameObject.activeSelf);

@@ -109,5 +109,12 @@ public class WorldTests
         linked.target = cannon;
         prop = linked.ToSerialize().properties.Single(x => x.name == "target");
         Assert.Equal(7, ((SceneObjectId)prop.value).id);
+        // Disabled under an inactive parent, it stays off when the parent comes back.
+        GameObject parent = new GameObject("parent");
+        linked.transform.SetParent(parent.transform, false);
+        parent.SetActive(false);
+        Assert.True(linked.SetProperty("$enabled", false));
+        parent.SetActive(true);
+        Assert.False(linked.gameObject.activeInHierarchy);
     }
 }

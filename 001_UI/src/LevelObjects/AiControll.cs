@@ -68,10 +68,9 @@ namespace LevelObjects
                 foreach (ItemView item in liItems)
                 {
                     Vector3 start = m_owner.View.m_weaponSlots[0].transform.position;
-                    // The vector points from the target back toward the weapon, and y is replaced
-                    // by the weapon's height, so the wall ray is only approximate.
-                    Vector3 dir = start - item.transform.position;
-                    dir.y = start.y;
+                    // The ray runs level from the weapon toward the target, at the weapon's height.
+                    Vector3 dir = item.transform.position - start;
+                    dir.y = 0;
 
                     Debug.DrawLine(start, dir);
 

@@ -60,8 +60,7 @@ namespace LevelObjects
         private Vector3 m_vCannonStartLocalPos;
 
         /// <summary>
-        /// Time of the previous DoUpdate, so fDt covers the whole gap even if the object was
-        /// inactive in between.
+        /// Time of the previous DoUpdate; fDt is capped at one frame when the gap is longer.
         /// </summary>
         private float m_fOldUpdateTime;
 
@@ -166,9 +165,9 @@ namespace LevelObjects
             {
                 return;
             }
-            // Before the first frame m_fOldUpdateTime is 0, so the first fDt equals the whole time
-            // since start.
-            float fDt = Time.time - m_fOldUpdateTime;
+            // At most one frame's step, so the first update, or one after the object was hidden,
+            // does not cover the whole gap.
+            float fDt = Mathf.Min(Time.time - m_fOldUpdateTime, Time.deltaTime);
 
             if (m_aiControll != null && m_eState == EItemStates.Alive)
             {
@@ -250,7 +249,8 @@ namespace LevelObjects
         }
 
         /// <summary>
-        /// A new material is made for each tank, so its team colours do not affect the others.
+        /// A new material is made for each tank, so its team colours do not affect the others; it
+        /// is destroyed on detach.
         /// </summary>
         protected override void OnAttachItem()
         {
@@ -288,8 +288,10 @@ namespace LevelObjects
             Item.VisibilityChanged -= Item_VisibilityChanged;
             Item.PropertyChanged -= Item_PropertyChanged;
             Item.OnShowEmoji -= Item_OnShowEmoji;
+            (Item as AvatarItem).onChangeWeapon -= Item_ChangeWepon;
 
             UpdateQueue.RemoveFromUpdateQueue(this);
+            Destroy(m_colorizeMaterial);
         }
 
         /// <summary>
@@ -467,12 +469,11 @@ namespace LevelObjects
                 int? iMoveSpeed = Item.Property["move_speed"] as int?;
                 MoveSpeed = iMoveSpeed.Value;
             }
-            else
-                if (item.Property.ContainsKey("damage_mult"))
-                {
-                    int? iDamageMult = Item.Property["damage_mult"] as int?;
-                    DamageMult = ((float)iDamageMult.Value) / 100.0f;
-                }
+            if (item.Property.ContainsKey("damage_mult"))
+            {
+                int? iDamageMult = Item.Property["damage_mult"] as int?;
+                DamageMult = ((float)iDamageMult.Value) / 100.0f;
+            }
 
             // Tanks with a fixed position lose their Rigidbody, so physics never moves them.
             if (Item.IsStaticPos)

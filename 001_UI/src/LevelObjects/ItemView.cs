@@ -44,6 +44,11 @@ namespace LevelObjects
             OnStart();
         }
 
+        private void Update()
+        {
+            OnUpdate();
+        }
+
         /// <summary>
         /// Detaching on destroy removes the event handlers from the item, which may live longer
         /// than this view.

@@ -20,7 +20,12 @@ namespace LevelObjects
 		}
 	
 		void OnDisable()
-		{}
+		{
+			// The ambient is given back, so the next enable starts from it outside the area.
+			if (m_bActive)
+				RenderSettings.ambientGroundColor = m_startColor;
+			m_bActive = false;
+		}
 	
 		IEnumerator FillNewColor(Color c, bool bActive)
 		{

@@ -197,18 +197,17 @@ namespace LevelObjects
                 StaticData.vehicle _vehicle = StaticDb.Instance.vehicle[iId.Value];
                 MoveSpeed = (int)Lerp(1.0f, 8.0f, (float)_vehicle.speed.Value / 100.0f);
             }
-            // Only one of team, move_speed or damage_mult is applied per call, checked in that
-            // order. When team is present, move_speed and damage_mult are skipped here.
+            // Each of team, move_speed and damage_mult present in the set is applied.
             if (item.Property.ContainsKey("team"))
             {
                 Item_PropertyChanged(item, "team", item.Property["team"]);
             }
-            else if (item.Property.ContainsKey("move_speed"))
+            if (item.Property.ContainsKey("move_speed"))
             {
                 int? iMoveSpeed = Item.Property["move_speed"] as int?;
                 MoveSpeed = iMoveSpeed.Value;
             }
-            else if (item.Property.ContainsKey("damage_mult"))
+            if (item.Property.ContainsKey("damage_mult"))
             {
                 int? iDmgMult = Item.Property["damage_mult"] as int?;
                 DamageMult = iDmgMult.Value / 100.0f;
@@ -528,7 +527,7 @@ namespace LevelObjects
                 // velocity.
                 transform.position = Item.Position;
                 m_vTargetPos = transform.position;
-                m_vOldRequestTarget = m_vTargetPos;
+                m_vOldRequestTarget = Vector3.zero;
                 m_vPosMistake = Vector3.zero;
                 m_bMove = false;
 

@@ -99,9 +99,11 @@ namespace UI
                 break;
             case ShowResult.Skipped:
                 Debug.Log("The ad was skipped before reaching the end.");
+                m_rewardBtn.gameObject.SetActive(true);
                 break;
             case ShowResult.Failed:
                 Debug.LogError("The ad failed to be shown.");
+                m_rewardBtn.gameObject.SetActive(true);
                 break;
             }
         }
@@ -138,13 +140,17 @@ namespace UI
         void TryShowView()
         {
             // A token left in prefs means an earlier ad claim was saved but not confirmed, so it
-            // is resent first and the panel is not shown this time.
+            // is resent first and the panel is not shown this time. It is cleared once the server
+            // answers; a resend that gets no answer keeps it for the next start.
             string prefToken = PlayerPrefs.GetString("reward", string.Empty);
             if(!string.IsNullOrEmpty(prefToken))
             {
-                MMO.Client.Unity.Operations.Cl2Rc_GetReward.SendRequest(Reseption.RcClient.Instance.Rc, prefToken, null);
-                PlayerPrefs.SetString("reward", string.Empty);
-                PlayerPrefs.Save();
+                MMO.Client.Unity.Operations.Cl2Rc_GetReward.SendRequest(Reseption.RcClient.Instance.Rc, prefToken,
+                    delegate(MMO.Common.IOperationHandler handler, MMO.Common.EOpRet ret)
+                {
+                    PlayerPrefs.SetString("reward", string.Empty);
+                    PlayerPrefs.Save();
+                });
                 return;
             }
 

@@ -58,14 +58,9 @@ namespace UI
             else
             {
                 // If the store is not ready yet, the price is filled in when initialisation
-                // succeeds.
-                m_inapp.onInitComplite += (bool sucess) =>
-                {
-                    if (sucess)
-                    {
-                        m_price.text = m_inapp.GetPrice(Utils.IAP.Instance.STARTER_PACK);
-                    }
-                };
+                // succeeds; one handler at most, removed on destroy.
+                m_inapp.onInitComplite -= OnInitComplite;
+                m_inapp.onInitComplite += OnInitComplite;
             }
 
             // Account age now = age at login + seconds since login; e.g. 80000 + 3000 = 83000 <
@@ -79,6 +74,22 @@ namespace UI
             }
 
             StartCoroutine(AnimateTimer());
+        }
+
+        void OnInitComplite(bool sucess)
+        {
+            if (sucess)
+            {
+                m_price.text = m_inapp.GetPrice(Utils.IAP.Instance.STARTER_PACK);
+            }
+        }
+
+        void OnDestroy()
+        {
+            if (m_inapp != null)
+            {
+                m_inapp.onInitComplite -= OnInitComplite;
+            }
         }
 
         IEnumerator AnimateTimer()

@@ -71,9 +71,9 @@ namespace UI
                 item.m_xp.text = "-";
             }
 
-            // A positive xp on the entry above the player marks the relative block as filled; the
-            // player's own row is shown only then.
-            if (Reseption.RcClient.Instance.Rc.Top5Info.RelativeTop.xp > 0)
+            // A positive xp on the player's own entry marks the relative block as filled; the
+            // neighbours above and below are shown where they exist.
+            if (Reseption.RcClient.Instance.Rc.Top5Info.MyPos.xp > 0)
             {
                 if (Reseption.RcClient.Instance.Rc.Top5Info.RelativeTop.xp > 0)
                 {

@@ -58,11 +58,18 @@ namespace UI
         {
             if (!SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.IsConnected)
             {
+                // Removed first, so repeated presses while signing in leave one handler.
+                UM_GameServiceManager.OnPlayerConnected -= UM_OnPlayerConnected;
                 UM_GameServiceManager.OnPlayerConnected += UM_OnPlayerConnected;
                 SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.Connect();
             }
             else
                 UM_OnPlayerConnected();
+        }
+
+        void OnDestroy()
+        {
+            UM_GameServiceManager.OnPlayerConnected -= UM_OnPlayerConnected;
         }
 
         void UM_OnPlayerConnected()

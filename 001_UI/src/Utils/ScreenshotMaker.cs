@@ -55,12 +55,13 @@ namespace Utils
 
                     //Create a new texture with the width and height of the screen
                     Texture2D res = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-                    //Read the pixels in the Rect starting at 0,0 and ending at the requested width and height
-                    res.ReadPixels(new Rect(0, 0, resWidth, resHeight), 0, 0);
+                    //Read the pixels in the Rect starting at 0,0 and ending at the screen's width and height
+                    res.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 
                     Destroy(buffer);
 
                     byte[] bytes = res.EncodeToPNG();
+                    Destroy(res);
 
                     string _screenShotName = ScreenShotName(resWidth, resHeight, "_ui");
                     File.WriteAllBytes(_screenShotName, bytes);
@@ -104,6 +105,7 @@ namespace Utils
             Destroy(rt);
 
             byte[] bytes = res.EncodeToPNG();
+            Destroy(res);
 
             string _screenShotName = ScreenShotName(resWidth, resHeight);
             File.WriteAllBytes(_screenShotName, bytes);

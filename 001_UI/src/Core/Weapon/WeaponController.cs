@@ -235,6 +235,7 @@ namespace Core.Weapon
                 // before destruction.
                 m_shootDelayEffect.emissionRate = 0;
                 Destroy(m_shootDelayEffect.gameObject, 2f);
+                m_shootDelayEffect = null;
             }
 
             if (m_shootType == EWeaponShootType.RAY)

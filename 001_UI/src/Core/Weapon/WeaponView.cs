@@ -49,9 +49,9 @@ namespace Core.Weapon
 
                 while (true)
                 {
-                    // PingPong runs on global time, so the kick phase depends on Time.time rather
-                    // than on when firing began.
-                    transform.localPosition = Vector3.Lerp(Vector3.zero, offset, Mathf.PingPong(Time.time, m_animationTime));
+                    // The kick runs out to the full offset and back over m_animationTime each way,
+                    // timed from when firing began.
+                    transform.localPosition = Vector3.Lerp(Vector3.zero, offset, Mathf.PingPong(Time.time - fCurTime, m_animationTime) / m_animationTime);
 
                     if (!loop)
                     {
@@ -59,6 +59,7 @@ namespace Core.Weapon
                         // when m_animationTime is 0.1.
                         if ((Time.time - fCurTime) > m_animationTime * 2)
                         {
+                            transform.localPosition = Vector3.zero;
                             yield break;
                         }
                     }

@@ -36,7 +36,7 @@ namespace UI.MechSetup
             int id = m_owner.SelectedVehicle + 1 + add;
             if (id >= Factory.Instance.m_tanks.Length)
             {
-                id = 0;
+                id = id - Factory.Instance.m_tanks.Length;
             }
 
             if (StaticDb.Instance.vehicle[id].show_in_game.Value == 0)
@@ -55,7 +55,7 @@ namespace UI.MechSetup
             int id = m_owner.SelectedVehicle - 1 + add;
             if (id < 0)
             {
-                id = Factory.Instance.m_tanks.Length - 1 + add;
+                id = Factory.Instance.m_tanks.Length + id;
             }
             
             if (StaticDb.Instance.vehicle[id].show_in_game.Value == 0)

@@ -114,6 +114,11 @@ namespace UI.MechSetup
             {
                 id = m_arItems.Count - 1;
             }
+
+            if (id < 0)
+            {
+                id = 0;
+            }
             
             // The weapon is re-equipped and the info refreshed only when the centred item changes.
             if (m_currentSelected != m_arItems[id])

@@ -51,6 +51,7 @@ namespace Utils.UiAnim
 
         public void Play()
         {
+            StopAllCoroutines();
             StartCoroutine(Animate());
         }
 

@@ -52,6 +52,7 @@ namespace Utils.UiAnim
 
         public void Play()
         {
+            StopAllCoroutines();
             StartCoroutine(Animate());
         }
 

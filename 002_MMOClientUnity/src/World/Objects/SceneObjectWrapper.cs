@@ -56,10 +56,9 @@ namespace MMO.Client.Unity.World.Objects
                 // Both early returns keep OnEnabledChanged from firing when the active state does
                 // not change.
                 if (gameObject == null) return;
-                // Compares against activeInHierarchy, so setting true under an inactive parent
-                // still calls SetActive and raises OnEnabledChanged even though the object stays
-                // inactive.
-                if (gameObject.activeInHierarchy == value) return;
+                // Compares against the object's own flag, so disabling under an inactive parent
+                // still takes effect when the parent comes back.
+                if (gameObject.activeSelf == value) return;
                 gameObject.SetActive(value);
                 OnEnabledChanged();
             }
