@@ -18,7 +18,7 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// Builds the scene of a name (EngineHost.BuildScene) and places single components (issue 11).
+    /// Builds the scene of a name (EngineHost.BuildScene) and places single components.
     /// </summary>
     public static class Scenes
     {

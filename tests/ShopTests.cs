@@ -15,7 +15,7 @@ using Utils;
 using Xunit;
 
 /// <summary>
-/// The shop, customizing and account screens from the main menu, through the example host (issues 9 and 10).
+/// The shop, customizing and account screens from the main menu, through the example host.
 /// </summary>
 public class ShopTests
 {
