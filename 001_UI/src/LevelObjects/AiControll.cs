@@ -49,7 +49,7 @@ namespace LevelObjects
             if (Game.Instance.Rules.LocalPlayer == null)
                 return;
 
-            if (Game.Instance.Rules.LocalPlayer.State == MMO.Common.EItemStates.LIVE)
+            if (Game.Instance.Rules.LocalPlayer.State == MMO.Common.EItemStates.Active)
             {
                 List<ItemView> liItems = new List<ItemView>();
                 Collider[] colliders = Physics.OverlapSphere(m_owner.transform.position, 30f);

@@ -169,7 +169,7 @@ namespace LevelObjects
             // does not cover the whole gap.
             float fDt = Mathf.Min(Time.time - m_fOldUpdateTime, Time.deltaTime);
 
-            if (m_aiControll != null && m_eState == EItemStates.Alive)
+            if (m_aiControll != null && m_eState == EItemStates.Active)
             {
                 m_aiControll.OnUpdate(fDt);
             }
@@ -413,7 +413,7 @@ namespace LevelObjects
         {
             if (m_uiView != null)
             {
-                m_uiView.gameObject.SetActive(bIsVisible && m_eState == EItemStates.Alive);
+                m_uiView.gameObject.SetActive(bIsVisible && m_eState == EItemStates.Active);
             }
             gameObject.SetActive(bIsVisible);
         }
@@ -496,7 +496,7 @@ namespace LevelObjects
             {
                 return;
             }
-            if (State != MMO.Common.EItemStates.Alive)
+            if (State != MMO.Common.EItemStates.Active)
             {
                 return;
             }
@@ -531,7 +531,7 @@ namespace LevelObjects
 
         private void StartMoveInterpolation(float fDt)
         {
-            if (State != EItemStates.Alive)
+            if (State != EItemStates.Active)
             {
                 return;
             }
@@ -578,9 +578,9 @@ namespace LevelObjects
         {
             m_eState = newState;
 
-            // Reaching Disconnected straight from Dead removes the weapons and plays the wreck
+            // Reaching Deactivated straight from Dead removes the weapons and plays the wreck
             // effect.
-            if (newState == MMO.Common.EItemStates.Disconnected)
+            if (newState == MMO.Common.EItemStates.Deactivated)
             {
                 if (m_uiView != null)
                 {
@@ -630,7 +630,7 @@ namespace LevelObjects
                 }
             }
 
-            if (newState == EItemStates.Alive && m_view != null)
+            if (newState == EItemStates.Active && m_view != null)
             {
                 m_animController.SetDead(false);
                 transform.position = Item.Position;

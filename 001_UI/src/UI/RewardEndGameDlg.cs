@@ -86,7 +86,7 @@ namespace UI
                 MMO.Client.Unity.Operations.Cl2Rc_GetReward.SendRequest(Reseption.RcClient.Instance.Rc, m_adsToken,
                     delegate(MMO.Common.IOperationHandler handler, MMO.Common.EOpRet ret)
                 {
-                    if(ret == MMO.Common.EOpRet.eOpRet_Success)
+                    if(ret == MMO.Common.EOpRet.SUCCESS)
                     {
                         m_view.gameObject.SetActive(false);
                         m_bonusFrame.gameObject.SetActive(false);

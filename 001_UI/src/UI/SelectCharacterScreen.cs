@@ -440,7 +440,7 @@ namespace UI
         void Update()
         {
             // Losing the connection sends the player back to the start scene from any page.
-            if (Reseption.RcClient.Instance.Rc.ConnectState == ERcConnectState.Disconnected)
+            if (Reseption.RcClient.Instance.Rc.ConnectState == ERcConnectState.DISCONNECT)
             {
                 Application.LoadLevel("Start");
             }

@@ -91,7 +91,7 @@ namespace UI
         /// </summary>
         void Responce_Cl2Rc_TrySaveLoadAcc(IOperationHandler handler, EOpRet ret)
         {
-            if (ret != EOpRet.OK) return;
+            if (ret != EOpRet.SUCCESS) return;
             
             // Destroy is deferred to the end of the frame, so childCount stays stable while
             // iterating.

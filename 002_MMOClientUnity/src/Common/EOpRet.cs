@@ -1,13 +1,11 @@
 namespace MMO.Common
 {
     /// <summary>
-    /// Result of an operation, sent as the response's return code; SUCCESS has three spellings.
+    /// Result of an operation, sent as the response's return code.
     /// </summary>
     public enum EOpRet : short
     {
         SUCCESS = 0,
-        eOpRet_Success = SUCCESS,
-        OK = SUCCESS,
         FAIL = 1,
         NOT_ENOUGH_MONEY = 2,
         NOT_FOUND = 3,

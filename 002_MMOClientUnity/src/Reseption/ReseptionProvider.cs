@@ -12,8 +12,7 @@ namespace MMO.Client.Unity.Reseption
 	{
 		DISCONNECT,
 		WAITING_FOR_CONNECT,
-		CONNECT,
-		Disconnected = DISCONNECT
+		CONNECT
 	};
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace MMO.Client.Unity.Weapon
         }
         public virtual bool TryAttack(Vector3 vFrom, Vector3 vTo, int slotId, bool sendAttackToServer = true, int itemTargetId = -1)
         {
-            if (State == EWeaponState.Reloading)
+            if (State == EWeaponState.RELOAD)
             {
                 // While reloading, an attack is refused until ReloadTime has passed since the
                 // reload started, even if the cooldown is over.
@@ -91,12 +91,12 @@ namespace MMO.Client.Unity.Weapon
         {
             EWeaponState oldState = State;
             State = state;
-            // The reload timer restarts on every switch into Reloading, including Reloading to
-            // Reloading.
-            if (State == EWeaponState.Reloading) m_fStartReloadTime = Time.time;
-            if (oldState == EWeaponState.Reloading && state == EWeaponState.Normal)
+            // The reload timer restarts on every switch into RELOAD, including RELOAD to
+            // RELOAD.
+            if (State == EWeaponState.RELOAD) m_fStartReloadTime = Time.time;
+            if (oldState == EWeaponState.RELOAD && state == EWeaponState.READY)
             {
-                // Ammo is refilled only on the Reloading to Normal change.
+                // Ammo is refilled only on the RELOAD to READY change.
                 m_iCurrBulletsCount = MaxBulletsCount;
             }
             // Listeners get the previous state; the new one is in State.

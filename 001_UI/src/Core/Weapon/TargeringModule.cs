@@ -44,7 +44,7 @@ namespace Core.Weapon
                     continue;
                 }
                 var foreign = col.attachedRigidbody.GetComponent<ForeignPlayer>();
-                if (foreign == null || foreign.Item == null || foreign.State != EItemStates.Alive)
+                if (foreign == null || foreign.Item == null || foreign.State != EItemStates.Active)
                 {
                     continue;
                 }

@@ -1,16 +1,14 @@
 namespace MMO.Common.Operations
 {
     /// <summary>
-    /// Weapon state; Normal is READY and Reloading is RELOAD.
+    /// Weapon state.
     /// </summary>
     public enum EWeaponState
     {
         READY,
         SHOOTING,
         COOLDOWN,
-        RELOAD,
-        Normal = READY,
-        Reloading = RELOAD
+        RELOAD
     }
 
     /// <summary>
