@@ -314,7 +314,7 @@ namespace LevelObjects
                     {
                         int? iDamageMult = Item.Property["damage_mult"] as int?;
                         // The server sends the multiplier in percent; for example 150 becomes 1.5.
-                        DamageMult = ((float)iDamageMult.Value) / 100.0f;
+                        DamageMult = iDamageMult.Value / 100.0f;
                     }
 
             MMO.Common.Mathv.Vec4 c0 = Item.Property["c0"] as MMO.Common.Mathv.Vec4;
@@ -359,7 +359,7 @@ namespace LevelObjects
             {
                 if (m_weaponControllers[i] == null && fi.Weapons[i] != null)
                 {
-                    m_weaponControllers[i] = (WeaponController)UnityEngine.Object.Instantiate(Factory.Instance.m_weapons[fi.Weapons[i].Id]);
+                    m_weaponControllers[i] = UnityEngine.Object.Instantiate(Factory.Instance.m_weapons[fi.Weapons[i].Id]);
                     m_weaponControllers[i].Init(fi.Weapons[i], View.GetWeaponSlot(i));
                     m_weaponControllers[i].transform.parent = View.GetWeaponSlot(i).transform;
                     m_weaponControllers[i].transform.localPosition = Vector3.zero;
@@ -377,7 +377,7 @@ namespace LevelObjects
                         // A filled slot is always rebuilt, even if the weapon is unchanged.
                         UnityEngine.Object.Destroy(m_weaponControllers[i].gameObject);
                         m_weaponControllers[i] = null;
-                        m_weaponControllers[i] = (WeaponController)UnityEngine.Object.Instantiate(Factory.Instance.m_weapons[fi.Weapons[i].Id]);
+                        m_weaponControllers[i] = UnityEngine.Object.Instantiate(Factory.Instance.m_weapons[fi.Weapons[i].Id]);
                         m_weaponControllers[i].Init(fi.Weapons[i], View.GetWeaponSlot(i));
                         m_weaponControllers[i].transform.parent = View.GetWeaponSlot(i).transform;
                         m_weaponControllers[i].transform.localPosition = Vector3.zero;
@@ -424,7 +424,7 @@ namespace LevelObjects
         /// </summary>
         private void Item_SetProperty(MMO.Client.Unity.Item item)
         {
-            m_uiView = (ObjectLable)UnityEngine.Object.Instantiate(m_uiViewPrefab);
+            m_uiView = UnityEngine.Object.Instantiate(m_uiViewPrefab);
             m_uiView.Anchore = m_uiLableAnchore;
             // Passing false keeps the prefab's local layout under the canvas.
             m_uiView.transform.SetParent(Core.Game.Instance.Rules.m_canvas.transform, false);
@@ -472,7 +472,7 @@ namespace LevelObjects
             if (item.Property.ContainsKey("damage_mult"))
             {
                 int? iDamageMult = Item.Property["damage_mult"] as int?;
-                DamageMult = ((float)iDamageMult.Value) / 100.0f;
+                DamageMult = iDamageMult.Value / 100.0f;
             }
 
             // Tanks with a fixed position lose their Rigidbody, so physics never moves them.
@@ -603,7 +603,7 @@ namespace LevelObjects
                     }
                     if (m_view.m_deathEffect != null)
                     {
-                        var e = Instantiate(m_view.m_deathEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation) as Transform;
+                        var e = Instantiate(m_view.m_deathEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation);
                         AppEntry.DestroyGameObject(e.gameObject, 10.0f);
                     }
 
@@ -618,7 +618,7 @@ namespace LevelObjects
                 m_animController.SetDead(true);
                 if (m_view.m_deathBerningEffect != null)
                 {
-                    var e = Instantiate(m_view.m_deathBerningEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation) as Transform;
+                    var e = Instantiate(m_view.m_deathBerningEffect, new Vector3(transform.position.x, 0.1f, transform.position.z), m_view.transform.rotation);
                     AppEntry.DestroyGameObject(e.gameObject, 10.0f);
                 }
                 for (int i = 0; i < m_weaponControllers.Length; ++i)

@@ -148,7 +148,7 @@ namespace LevelObjects
                 // Vehicle speed is read as a 0 to 100 value and mapped onto 1 to 8 units per
                 // second, then truncated. For example, speed 50 gives 4.5, which becomes 4, and
                 // speed 100 gives 8.
-                MoveSpeed = (int)Lerp(1.0f, 8.0f, (float)_vehicle.speed.Value / 100.0f);
+                MoveSpeed = (int)Lerp(1.0f, 8.0f, _vehicle.speed.Value / 100.0f);
             }
             else if (name == "team")
             {
@@ -195,7 +195,7 @@ namespace LevelObjects
 
 
                 StaticData.vehicle _vehicle = StaticDb.Instance.vehicle[iId.Value];
-                MoveSpeed = (int)Lerp(1.0f, 8.0f, (float)_vehicle.speed.Value / 100.0f);
+                MoveSpeed = (int)Lerp(1.0f, 8.0f, _vehicle.speed.Value / 100.0f);
             }
             // Each of team, move_speed and damage_mult present in the set is applied.
             if (item.Property.ContainsKey("team"))

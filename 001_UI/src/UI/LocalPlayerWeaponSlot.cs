@@ -75,7 +75,7 @@ namespace UI
                 
                 if (weapon.BaseWeapon.CurrBulletsCount > 0)
                 {
-                    m_bulletsCount.fillAmount = (float) weapon.BaseWeapon.CurrBulletsCount / (float)weapon.BaseWeapon.MaxBulletsCount;
+                    m_bulletsCount.fillAmount = (float) weapon.BaseWeapon.CurrBulletsCount / weapon.BaseWeapon.MaxBulletsCount;
                 }
                 m_icon.sprite = weapon.m_icon;
                 // Cooldowns of 0.5 s or less show no overlay.

@@ -101,7 +101,7 @@ namespace UI
                     iWeaponIndex = GetDefault(weaponSlotView.m_type == ESlotType.TOP_LEFT || weaponSlotView.m_type == ESlotType.TOP_RIGHT);
                 }
                
-                WeaponView weaponView = (WeaponView)Instantiate(LevelObjects.Factory.Instance.m_weapons[iWeaponIndex].m_viewPref);
+                WeaponView weaponView = Instantiate(LevelObjects.Factory.Instance.m_weapons[iWeaponIndex].m_viewPref);
                 // Parenting with worldPositionStays false, then zeroing position and rotation,
                 // snaps the weapon onto the slot's pivot.
                 weaponView.transform.SetParent(weaponSlotView.transform, false);
@@ -214,7 +214,7 @@ namespace UI
 
         public void OnShowOptionsDlg()
         {
-            m_optionsDlg = (Transform)Instantiate(m_optionsDlgPref);
+            m_optionsDlg = Instantiate(m_optionsDlgPref);
             m_optionsDlg.SetParent(transform, false);
             m_bShowOptions = true;
         }
@@ -343,7 +343,7 @@ namespace UI
 
         public void OnPressShowBuyGoldsDlg()
         {
-            BuyCoinsDlg dlg = (BuyCoinsDlg)Instantiate(m_buyGoldsDlgPref);
+            BuyCoinsDlg dlg = Instantiate(m_buyGoldsDlgPref);
             dlg.transform.SetParent(transform, false);
         }
 

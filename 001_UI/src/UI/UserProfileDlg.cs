@@ -106,7 +106,7 @@ namespace UI
                 m_selectAccountDlg.gameObject.SetActive(true);
                 foreach (var res in opt.Response.m_otherAccounts.Keys)
                 {
-                    Button btn = (Button)Instantiate(m_accountListPref);
+                    Button btn = Instantiate(m_accountListPref);
                     btn.transform.SetParent(m_accountsList, false);
                     btn.GetComponentInChildren<Text>().text = opt.Response.m_otherAccounts[res] as string;
                     string accessToken = res as string;

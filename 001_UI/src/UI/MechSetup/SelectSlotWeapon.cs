@@ -49,7 +49,7 @@ namespace UI.MechSetup
                // Only weapons whose alt flag matches the slot's are listed.
                if (isAlt && slot.m_isAlt || !isAlt && !slot.m_isAlt)
                {
-                   WeaponsListItem item = (WeaponsListItem) Instantiate(m_itemPref);
+                   WeaponsListItem item = Instantiate(m_itemPref);
                    item.Init(this, record.id.Value, m_arItems.Count, wp.m_icon, record.name.Value);
                    item.transform.SetParent(m_content, false);
                    float width = item.GetComponent<RectTransform>().rect.width;
@@ -68,14 +68,14 @@ namespace UI.MechSetup
             
             // Starts scrolled to the slot's current weapon. Position is index/(count-1). For
             // example, the third of five items is at 0.5.
-            m_list.horizontalNormalizedPosition = (float)m_arItems[targetChild].transform.GetSiblingIndex() / (float)(m_content.childCount - 1);
+            m_list.horizontalNormalizedPosition = (float)m_arItems[targetChild].transform.GetSiblingIndex() / (m_content.childCount - 1);
             
             
         }
 
         public void OnClickVehicleList(int index)
         {
-            m_list.horizontalNormalizedPosition = (float)index / (float)(m_content.childCount - 1);
+            m_list.horizontalNormalizedPosition = (float)index / (m_content.childCount - 1);
         }
         
         public void OnPressClose()
@@ -131,7 +131,7 @@ namespace UI.MechSetup
             // While the mouse is up, the list eases 10% per frame toward the centred item.
             if (!Input.GetMouseButton(0))
             {
-                m_list.horizontalNormalizedPosition = Mathf.Lerp(m_list.horizontalNormalizedPosition, (float)m_currentSelected.transform.GetSiblingIndex() / (float)(m_content.childCount - 1), 0.1f);    
+                m_list.horizontalNormalizedPosition = Mathf.Lerp(m_list.horizontalNormalizedPosition, (float)m_currentSelected.transform.GetSiblingIndex() / (m_content.childCount - 1), 0.1f);    
             }
             
         }
