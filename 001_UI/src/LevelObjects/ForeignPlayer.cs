@@ -126,10 +126,10 @@ namespace LevelObjects
                     yield return null;
                     // Progress from 0 to 1 over 0.5 s; for example 0.25 s elapsed gives 0.5. The
                     // loop ends one frame after it passes 1.
-                    float fDt = (Time.time - fStartTime) / 0.5f;
+                    float fProgress = (Time.time - fStartTime) / 0.5f;
 
-                    m_view.m_cannon.transform.localPosition = Vector3.Lerp(m_view.m_cannon.transform.localPosition, m_vCannonStartLocalPos, fDt);
-                    if (fDt > 1.0f)
+                    m_view.m_cannon.transform.localPosition = Vector3.Lerp(m_view.m_cannon.transform.localPosition, m_vCannonStartLocalPos, fProgress);
+                    if (fProgress > 1.0f)
                     {
                         break;
                     }
@@ -268,8 +268,7 @@ namespace LevelObjects
             // will reach destroyed views.
             UpdateQueue.AddToUpdateQueue(this);
 
-            AvatarItem av = (Item as AvatarItem);
-            av.onChangeWeapon += Item_ChangeWepon;
+            (Item as AvatarItem).onChangeWeapon += Item_ChangeWepon;
             var rep = (Item as ForeignItem).Replication;
 
             // Applies the replicated state at once, because a late joiner may never see a
@@ -386,10 +385,10 @@ namespace LevelObjects
                 }
             }
             // Runs after the weapons are spawned, so their meshes get the team colours too.
-            Renderer[] r = GetComponentsInChildren<MeshRenderer>();
-            foreach (Renderer rr in r)
+            Renderer[] renderers = GetComponentsInChildren<MeshRenderer>();
+            foreach (Renderer r in renderers)
             {
-                rr.material = m_colorizeMaterial;
+                r.material = m_colorizeMaterial;
             }
         }
 
@@ -535,13 +534,6 @@ namespace LevelObjects
             {
                 return;
             }
-            Vector3 vNewTargetPos = Vector3.forward;
-            Vector3 vNewTargetRotation = (m_vTargetPos - transform.position);
-            if (vNewTargetRotation.magnitude > 0.1f)
-            {
-                vNewTargetPos = vNewTargetRotation;
-            }
-
             // Adds velocity plus the correction each frame; the correction is not reduced as it is
             // applied.
             transform.position = transform.position + m_vSvVel * fDt + m_vPosMistake * fDt;

@@ -33,7 +33,7 @@ namespace LevelObjects
         Vector3 m_vOldPos;
         Vector3 m_vPosMistake;
         Vector3 m_vMoveSpeed;
-        Vector3 m_vOldRequestTarget;
+        Vector3 m_vOldRequestVel;
         float m_fOldRequestVel;
         Vector3 m_vOldRequestView;
         Vector3 m_vCannonStartLocalPos;
@@ -49,7 +49,7 @@ namespace LevelObjects
 
         int m_iPhysFrameId;
         int m_iCurrPhysFrameId;
-        Vector3 m_vAnimCameraOffset = Vector3.zero;
+        Vector3 m_vAnimCameraPos = Vector3.zero;
         Vector3 m_vAnimCameraCannonOffset = Vector3.zero;
 
         Vector3 m_vOldCannonTargetPos = Vector3.zero;
@@ -295,7 +295,7 @@ namespace LevelObjects
 
 
             m_vAnimCameraCannonOffset = Vector3.zero;
-            m_vAnimCameraOffset = transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset;
+            m_vAnimCameraPos = transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset;
 
             
             Camera.main.transform.position = transform.position + m_vCameraPivotOffset;
@@ -407,7 +407,7 @@ namespace LevelObjects
             }
 
             m_vAnimCameraCannonOffset = Vector3.zero;
-            m_vAnimCameraOffset = transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset;
+            m_vAnimCameraPos = transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset;
 
 
             Core.Game.Instance.Rules.OnCangePlayerTeam(this, iTeam);
@@ -527,12 +527,12 @@ namespace LevelObjects
                 // velocity.
                 transform.position = Item.Position;
                 m_vTargetPos = transform.position;
-                m_vOldRequestTarget = Vector3.zero;
+                m_vOldRequestVel = Vector3.zero;
                 m_vPosMistake = Vector3.zero;
                 m_bMove = false;
 
                 m_vAnimCameraCannonOffset = Vector3.zero;
-                m_vAnimCameraOffset = transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset;
+                m_vAnimCameraPos = transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset;
 
                 var colliders = GetComponents<Collider>();
 
@@ -583,11 +583,11 @@ namespace LevelObjects
             {
                 yield return null;
 
-                var fDt = (Time.time - fStartTime) / 0.5f;
+                var fProgress = (Time.time - fStartTime) / 0.5f;
 
-                m_view.m_cannon.transform.localPosition = Vector3.Lerp(m_view.m_cannon.transform.localPosition, m_vCannonStartLocalPos, fDt);
+                m_view.m_cannon.transform.localPosition = Vector3.Lerp(m_view.m_cannon.transform.localPosition, m_vCannonStartLocalPos, fProgress);
 
-                if (fDt > 1.0f)
+                if (fProgress > 1.0f)
                 {
                     break;
                 }
@@ -701,9 +701,9 @@ namespace LevelObjects
 
             // The camera eases toward the pivot plus the lead offset. It is written every physics
             // step, so any other code that moves Camera.main is overwritten here.
-            m_vAnimCameraOffset = Vector3.Lerp(m_vAnimCameraOffset, transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset, Time.deltaTime * 5.0f);
+            m_vAnimCameraPos = Vector3.Lerp(m_vAnimCameraPos, transform.position + m_vCameraPivotOffset + m_vAnimCameraCannonOffset, Time.deltaTime * 5.0f);
 
-            Camera.main.transform.position = m_vAnimCameraOffset;
+            Camera.main.transform.position = m_vAnimCameraPos;
         }
 
         private float CalcAngleToTarget(Vector3 dir, Transform target)
@@ -713,7 +713,7 @@ namespace LevelObjects
 
         private ForeignPlayer FindTarget(Vector3 dir)
         {
-            ForeignPlayer foreignPlayer = null;
+            ForeignPlayer target = null;
             float smallestAngle = 9999;
 
             // Auto-aim considers only active enemies that have a label, within 65 units and 45
@@ -728,30 +728,30 @@ namespace LevelObjects
                     continue;
                 }
 
-                var lpPlayer = col.attachedRigidbody.GetComponent<ForeignPlayer>();
-                if (lpPlayer != null)
+                var foreign = col.attachedRigidbody.GetComponent<ForeignPlayer>();
+                if (foreign != null)
                 {
-                    if (lpPlayer.State != EItemStates.Active) continue;
+                    if (foreign.State != EItemStates.Active) continue;
 
-                    if (lpPlayer.Lable == null)
+                    if (foreign.Lable == null)
                     {
                         continue;
                     }
 
-                    if (lpPlayer.Item.Team == Item.Team) continue;
+                    if (foreign.Item.Team == Item.Team) continue;
 
-                    var fAngle = CalcAngleToTarget(dir, lpPlayer.transform);
+                    var fAngle = CalcAngleToTarget(dir, foreign.transform);
 
                     if (fAngle > 45.0f) continue;
 
                     if (fAngle > smallestAngle) continue;
 
                     smallestAngle = fAngle;
-                    foreignPlayer = lpPlayer;
+                    target = foreign;
                 }
             }
 
-            return foreignPlayer;
+            return target;
         }
 
         public void DoUpdate()
@@ -849,13 +849,13 @@ namespace LevelObjects
             // A move request goes to the server only when the moving flag flips, the measured
             // velocity turns by more than 1 degree, or its magnitude changes by more than 0.5.
             // This keeps the message rate low while the tank holds a steady course.
-            if (m_bNetMove != m_bMove || Vector3.Angle(m_vOldRequestTarget, m_vSpeed) > 1.0f || Mathf.Abs(m_fOldRequestVel - m_vSpeed.magnitude) > 0.5f)
+            if (m_bNetMove != m_bMove || Vector3.Angle(m_vOldRequestVel, m_vSpeed) > 1.0f || Mathf.Abs(m_fOldRequestVel - m_vSpeed.magnitude) > 0.5f)
             {
                 bool bUpdate = true;
 
                 // While stopped and already reported as still, a near-zero velocity is not sent
                 // again.
-                if (!m_bNetMove && m_vOldRequestTarget.magnitude < 0.1f && m_vSpeed.magnitude < 0.1f)
+                if (!m_bNetMove && m_vOldRequestVel.magnitude < 0.1f && m_vSpeed.magnitude < 0.1f)
                 {
                     bUpdate = false;
                 }
@@ -864,7 +864,7 @@ namespace LevelObjects
                 {
                     m_bNetMove = m_bMove;
                     m_fOldRequestVel = m_vSpeed.magnitude;
-                    m_vOldRequestTarget = m_vSpeed;
+                    m_vOldRequestVel = m_vSpeed;
                     // The server move takes the horizontal plane in x and y, so the world z
                     // component is copied into y before sending. The y slot of the velocity would
                     // otherwise hold the near-zero vertical speed.
