@@ -35,8 +35,7 @@ namespace UI
             m_bInAnim = true;
             for (int i = 0; i < transform.childCount; ++i)
             {
-                var ct = transform.GetChild(i);
-                var rt = ct as RectTransform;
+                var rt = transform.GetChild(i) as RectTransform;
                 if (rt != null && transition == Transition.SpriteSwap)
                 {
                     rt.localPosition = rt.localPosition + new Vector3(0, -9, 0);
@@ -57,8 +56,7 @@ namespace UI
                 m_bInAnim = true;
                 for (int i = 0; i < transform.childCount; ++i)
                 {
-                    var ct = transform.GetChild(i);
-                    var rt = ct as RectTransform;
+                    var rt = transform.GetChild(i) as RectTransform;
                     if (rt != null && transition == Transition.SpriteSwap)
                     {
                         rt.localPosition = rt.localPosition + new Vector3(0, -9, 0);
@@ -79,8 +77,7 @@ namespace UI
                 m_bInAnim = false;
                 for (int i = 0; i < transform.childCount; ++i)
                 {
-                    var ct = transform.GetChild(i);
-                    var rt = ct as RectTransform;
+                    var rt = transform.GetChild(i) as RectTransform;
                     if (rt != null && transition == Transition.SpriteSwap)
                     {
                         rt.localPosition = rt.localPosition + new Vector3(0, 9, 0);
@@ -103,8 +100,7 @@ namespace UI
                 m_bInAnim = false;
                 for (int i = 0; i < transform.childCount; ++i)
                 {
-                    var ct = transform.GetChild(i);
-                    var rt = ct as RectTransform;
+                    var rt = transform.GetChild(i) as RectTransform;
                     if (rt != null && transition == Transition.SpriteSwap)
                     {
                         rt.localPosition = rt.localPosition + new Vector3(0, 9, 0);

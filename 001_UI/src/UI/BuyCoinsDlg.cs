@@ -25,7 +25,7 @@ namespace UI
 	            Utils.IAP.Instance.onOperationComplete += OnIAPComplite;
 	        }
 
-	        void OnIAPComplite(MMO.Common.IOperationHandler obj)
+	        void OnIAPComplite(MMO.Common.IOperationHandler handler)
 	        {
 	            OnPressExit();
 	        }

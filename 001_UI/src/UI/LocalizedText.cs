@@ -62,20 +62,20 @@ namespace UI
                 s_eCurrLanguage = s_eSelectedLanguage;
                 s_arDb.Clear();
                 
-                foreach(var x in StaticDb.Instance.text)
+                foreach(var row in StaticDb.Instance.text)
                 {
                     switch (s_eCurrLanguage)
                     {
                         case ELanguage.RU:
-                            s_arDb.Add(x.Value.key.Value, x.Value.ru.Value);
+                            s_arDb.Add(row.Value.key.Value, row.Value.ru.Value);
                             break;
                         
                         case ELanguage.EN:
-                            s_arDb.Add(x.Value.key.Value, x.Value.en.Value);
+                            s_arDb.Add(row.Value.key.Value, row.Value.en.Value);
                             break;
                         
                         case ELanguage.PL:
-                            s_arDb.Add(x.Value.key.Value, x.Value.pl.Value);
+                            s_arDb.Add(row.Value.key.Value, row.Value.pl.Value);
                             break;
                     }
                 }

@@ -165,15 +165,15 @@ namespace UI
 
                     if(Advertisement.IsReady("rewardedVideo"))
                     {
-                        foreach(MMO.Common.NetData.Rc2Cl_HaveReward rewardB in Reseption.RcClient.Instance.Rc.Rewards)
+                        foreach(MMO.Common.NetData.Rc2Cl_HaveReward adsReward in Reseption.RcClient.Instance.Rc.Rewards)
                         {
-                            if(rewardB.m_type == (int)Reseption.ERcReward.eRcReward_Ads)
+                            if(adsReward.m_type == (int)Reseption.ERcReward.eRcReward_Ads)
                             {
                                 // The bonus figures are sums, not the extra alone: a default of
                                 // 100 money and an ads reward of 50 show 150.
-                                m_bonusMoney.text = (reward.m_money + rewardB.m_money).ToString();
-                                m_bonusSilver.text = (reward.m_gold + rewardB.m_gold).ToString();
-                                m_bonusXp.text = (reward.m_xp + rewardB.m_xp).ToString();
+                                m_bonusMoney.text = (reward.m_money + adsReward.m_money).ToString();
+                                m_bonusSilver.text = (reward.m_gold + adsReward.m_gold).ToString();
+                                m_bonusXp.text = (reward.m_xp + adsReward.m_xp).ToString();
                                 m_bonusFrame.gameObject.SetActive(true);
                                 break;
                             }

@@ -305,7 +305,6 @@ namespace UI
                 {
                     return;
                 }
-                int iReadyNum = 0;
                 bool hasReady = false;
                 foreach (var member in members)
                 {
@@ -314,7 +313,6 @@ namespace UI
                         continue;
                     }
                     if (member.ready) hasReady = true;
-                    ++iReadyNum;
                 }
                 // The start request is sent once at least one member is ready.
                 if (hasReady)

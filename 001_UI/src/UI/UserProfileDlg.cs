@@ -75,9 +75,7 @@ namespace UI
         void UM_OnPlayerConnected()
         {
             UM_GameServiceManager.OnPlayerConnected -= UM_OnPlayerConnected;
-            string playerId = string.Empty;
-
-            playerId = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.playerId;
+            string playerId = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.playerId;
 
             Cl2Rc_TrySaveLoadAcc.SendRequest(Reseption.RcClient.Instance.Rc,
             MMO.Common.Operations.EAccSynchType.GOOGLE_PLAY_ID,
@@ -104,12 +102,12 @@ namespace UI
             if (opt.Response.m_error == 0 && opt.Response.m_otherAccounts.Count > 0)
             {
                 m_selectAccountDlg.gameObject.SetActive(true);
-                foreach (var res in opt.Response.m_otherAccounts.Keys)
+                foreach (var token in opt.Response.m_otherAccounts.Keys)
                 {
                     Button btn = Instantiate(m_accountListPref);
                     btn.transform.SetParent(m_accountsList, false);
-                    btn.GetComponentInChildren<Text>().text = opt.Response.m_otherAccounts[res] as string;
-                    string accessToken = res as string;
+                    btn.GetComponentInChildren<Text>().text = opt.Response.m_otherAccounts[token] as string;
+                    string accessToken = token as string;
                     // Choosing an account stores its token, drops the connection and restarts from
                     // the start scene to log in as that account.
                     btn.onClick.AddListener(() =>

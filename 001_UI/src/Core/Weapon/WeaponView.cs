@@ -45,19 +45,19 @@ namespace Core.Weapon
             {
                 Vector3 offset = new Vector3(m_animationPower, 0, 0);
 
-                float fCurTime = Time.time;
+                float fStartTime = Time.time;
 
                 while (true)
                 {
                     // The kick runs out to the full offset and back over m_animationTime each way,
                     // timed from when firing began.
-                    transform.localPosition = Vector3.Lerp(Vector3.zero, offset, Mathf.PingPong(Time.time - fCurTime, m_animationTime) / m_animationTime);
+                    transform.localPosition = Vector3.Lerp(Vector3.zero, offset, Mathf.PingPong(Time.time - fStartTime, m_animationTime) / m_animationTime);
 
                     if (!loop)
                     {
                         // A single shot ends after one full out-and-back cycle, for example 0.2 s
                         // when m_animationTime is 0.1.
-                        if ((Time.time - fCurTime) > m_animationTime * 2)
+                        if ((Time.time - fStartTime) > m_animationTime * 2)
                         {
                             transform.localPosition = Vector3.zero;
                             yield break;

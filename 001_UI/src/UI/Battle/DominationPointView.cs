@@ -116,23 +116,23 @@ namespace UI.Battle
                 // This keeps points behind the camera from projecting mirrored.
                 var viewPos = cam.transform.InverseTransformPoint (DominationPoint.transform.position);
                 viewPos.z = Mathf.Max (viewPos.z, 1f);
-                var localPos2 = cam.WorldToViewportPoint(cam.transform.TransformPoint(viewPos));
+                var viewportPos = cam.WorldToViewportPoint(cam.transform.TransformPoint(viewPos));
 
                 // Anything outside the central 0.3–0.7 viewport box counts as off screen for the
                 // arrow.
-                if(localPos2.x < minScreenPos || localPos2.x > 1f - minScreenPos 
-                    || localPos2.y < minScreenPos || localPos2.y > 1f - minScreenPos)
+                if(viewportPos.x < minScreenPos || viewportPos.x > 1f - minScreenPos 
+                    || viewportPos.y < minScreenPos || viewportPos.y > 1f - minScreenPos)
                 {
                     m_arrow.gameObject.SetActive(true);
                     
 
-                    Vector3 localPos3 = localPos2 - new Vector3(0.5f, 0.5f, 0);
-                    localPos3.z = 0;
-                    localPos3.Normalize();
+                    Vector3 dirFromCenter = viewportPos - new Vector3(0.5f, 0.5f, 0);
+                    dirFromCenter.z = 0;
+                    dirFromCenter.Normalize();
 
                     // The arrow points from the screen centre toward the projected position; 0° is
                     // to the right.
-                    float angle = Mathf.Atan2(localPos3.y, localPos3.x) * Mathf.Rad2Deg;
+                    float angle = Mathf.Atan2(dirFromCenter.y, dirFromCenter.x) * Mathf.Rad2Deg;
                     m_arrow.rotation = Quaternion.AngleAxis(angle, Vector3.forward); 
                 }
                 else
@@ -140,11 +140,11 @@ namespace UI.Battle
 
                  // The marker is pinned inside the same 0.3–0.7 box, so it never reaches the
                  // screen edges.
-                 localPos2 = new Vector3(Mathf.Clamp(localPos2.x, minScreenPos, 1f - minScreenPos),
-                    Mathf.Clamp(localPos2.y, minScreenPos, 1f - minScreenPos),                                        
-                                        localPos2.z);                    
+                 viewportPos = new Vector3(Mathf.Clamp(viewportPos.x, minScreenPos, 1f - minScreenPos),
+                    Mathf.Clamp(viewportPos.y, minScreenPos, 1f - minScreenPos),                                        
+                                        viewportPos.z);                    
 
-                transform.position = cam.ViewportToScreenPoint(localPos2);
+                transform.position = cam.ViewportToScreenPoint(viewportPos);
 
             }
 

@@ -108,22 +108,22 @@ namespace UI.MechSetup
             
             // Rounds the scroll position to the nearest item. For example, 0.6 across 5 items
             // gives 0.6*4+0.5=2.9, so item 2.
-            int id =  (int)(m_list.horizontalNormalizedPosition * (m_content.childCount - 1) + 0.5f);
+            int index =  (int)(m_list.horizontalNormalizedPosition * (m_content.childCount - 1) + 0.5f);
 
-            if (id >= m_arItems.Count)
+            if (index >= m_arItems.Count)
             {
-                id = m_arItems.Count - 1;
+                index = m_arItems.Count - 1;
             }
 
-            if (id < 0)
+            if (index < 0)
             {
-                id = 0;
+                index = 0;
             }
             
             // The weapon is re-equipped and the info refreshed only when the centred item changes.
-            if (m_currentSelected != m_arItems[id])
+            if (m_currentSelected != m_arItems[index])
             {
-                m_currentSelected = m_arItems[id];
+                m_currentSelected = m_arItems[index];
                 m_currSlot.SetWeapon(m_currentSelected.WeaponDbId);
                 m_infoView.UpdateData(m_currentSelected.WeaponDbId);
             }

@@ -86,10 +86,10 @@ namespace UI.MechSetup
             
             foreach (WeaponSlot sl in m_slots)
             {                
-                string ss = StaticDb.Instance.weapon[sl.WeaponDbId].name.Value;
+                string strName = StaticDb.Instance.weapon[sl.WeaponDbId].name.Value;
                 Fabric.Answers.Answers.LogCustom("UseWeapon", new System.Collections.Generic.Dictionary<string, object>
                 {
-                    {"name", ss}
+                    {"name", strName}
                 });
             }
         }

@@ -10,7 +10,7 @@ namespace Utils.Particles
         AudioSource[] m_audio;
 
         int m_oldParticlesCount = 0;
-        int m_oldAudioSource = 0;
+        int m_nextAudioSource = 0;
 
         void Start()
         {
@@ -24,10 +24,10 @@ namespace Utils.Particles
             if (m_oldParticlesCount > m_particles.particleCount)
             {
                 // Sources are used round-robin so a new sound does not cut off one still playing.
-                m_audio[m_oldAudioSource].Play();
-                m_oldAudioSource++;
-                if (m_oldAudioSource >= m_audio.Length)
-                    m_oldAudioSource = 0;
+                m_audio[m_nextAudioSource].Play();
+                m_nextAudioSource++;
+                if (m_nextAudioSource >= m_audio.Length)
+                    m_nextAudioSource = 0;
             }
             m_oldParticlesCount = m_particles.particleCount;
         }

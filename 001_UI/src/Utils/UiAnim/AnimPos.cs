@@ -14,7 +14,7 @@ namespace Utils.UiAnim
         public RectTransform m_target;
         public UnityEvent m_onEnd;
 
-        RectTransform m_group;
+        RectTransform m_rectTransform;
 
         bool m_inAnim;
 
@@ -58,20 +58,20 @@ namespace Utils.UiAnim
 
         void ApplyPos(bool startPos)
         {
-            if (m_group == null)
-                m_group = GetComponent<RectTransform>();
+            if (m_rectTransform == null)
+                m_rectTransform = GetComponent<RectTransform>();
             // True means the Awake position, false the target's current position.
             if(startPos)
-                m_group.position = m_startPos;
+                m_rectTransform.position = m_startPos;
             else
-                m_group.position = m_target.transform.position;
+                m_rectTransform.position = m_target.transform.position;
         }
 
         IEnumerator Animate()
         {
             m_inAnim = true;
-            if (m_group == null)
-                m_group = GetComponent<RectTransform>();
+            if (m_rectTransform == null)
+                m_rectTransform = GetComponent<RectTransform>();
 
             // Forward starts at the Awake position, reverse at the target.
             ApplyPos(!m_reverse);
@@ -83,9 +83,9 @@ namespace Utils.UiAnim
                 yield return null;
 
                 if (m_reverse)
-                    m_group.position = Vector3.Lerp(m_startPos, m_target.transform.position, 1f - (Time.time - startTime) / m_animTime);
+                    m_rectTransform.position = Vector3.Lerp(m_startPos, m_target.transform.position, 1f - (Time.time - startTime) / m_animTime);
                 else
-                    m_group.position = Vector3.Lerp(m_startPos, m_target.transform.position, (Time.time - startTime) / m_animTime);
+                    m_rectTransform.position = Vector3.Lerp(m_startPos, m_target.transform.position, (Time.time - startTime) / m_animTime);
 
                 // Checked after moving; ApplyPos then sets the exact end point.
                 if (Time.time - startTime > m_animTime)
