@@ -103,7 +103,7 @@ namespace MMO.Client.Unity.Weapon
             if (onChangeState != null) onChangeState(oldState);
         }
         #region Private
-        private void TryAttack_Response(IOperationHandler handler, EOpRet retCore)
+        private void TryAttack_Response(IOperationHandler handler, EOpRet ret)
         {
             MMO.Common.Operations.TryAttack.Response response = handler.GetResponse() as MMO.Common.Operations.TryAttack.Response;
             if (response.m_bSuccess)

@@ -34,8 +34,7 @@ namespace MMO.Client.Unity.World.Objects
                 // cached; an id read as -1 is looked up again on the next call.
                 if (m_id == -1)
                 {
-                    UniqueId com = GetComponent<UniqueId>();
-                    m_id = com.id;
+                    m_id = GetComponent<UniqueId>().id;
                 }
                 return m_id;
             }
@@ -46,7 +45,7 @@ namespace MMO.Client.Unity.World.Objects
         /// Returns null both when there is no parent transform and when the parent has no
         /// SceneObjectWrapper.
         /// </summary>
-        public ISceneObject Parent { get { if (transform.parent == null) return null; SceneObjectWrapper parent = transform.parent.GetComponent<SceneObjectWrapper>(); return parent; } }
+        public ISceneObject Parent { get { if (transform.parent == null) return null; return transform.parent.GetComponent<SceneObjectWrapper>(); } }
         public bool Updatable { get { return !gameObject.isStatic; } }
         public bool Enabled 
         { 
@@ -167,8 +166,7 @@ namespace MMO.Client.Unity.World.Objects
                 // Every UniqueId is removed first so that exactly one remains after AddComponent.
                 foreach (UniqueId com in gameObject.GetComponents<UniqueId>()) DestroyImmediate(com);
             }
-            UniqueId uid = gameObject.AddComponent<UniqueId>();
-            uid.RebuildId();
+            gameObject.AddComponent<UniqueId>().RebuildId();
             // Clearing the cache forces the getter to read the rebuilt component.
             m_id = -1;
             m_id = Id;
