@@ -72,10 +72,8 @@ namespace StaticData.Upgrades
 
             float fApplyPrice = (iVehiclePrice / 100f) * 10f;
 
-            int iPrice = (int)(fApplyPrice * iLevel * iLevel *
+            return (int)(fApplyPrice * iLevel * iLevel *
                 StaticDb.Instance.vehicle[iVehicleId].upgrade_price_mult.Value);
-
-            return iPrice;
         }
 
 
@@ -85,12 +83,10 @@ namespace StaticData.Upgrades
 
             // Same shape as CalcStartPrice but from 20% of the price. Example: price 1000, level
             // 2, mult 1.5 gives 200*4*1.5 = 1200 seconds.
-            float fApplyPrice = (iVehiclePrice / 100f) * 20f;
+            float fApplyTime = (iVehiclePrice / 100f) * 20f;
 
-            int iPrice = (int)(fApplyPrice * iLevel * iLevel *
+            return (int)(fApplyTime * iLevel * iLevel *
                 StaticDb.Instance.vehicle[iVehicleId].upgrade_time_mult.Value);
-
-            return iPrice;
         }
 
 
