@@ -16,11 +16,6 @@ namespace Example
         internal static InteractorView[] s_interactors;
 
         /// <summary>
-        /// Bullets of this type are beams: their weapons fire rays.
-        /// </summary>
-        const int BEAM_BULLET_TYPE = 3;
-
-        /// <summary>
         /// Everything but the local tank's model (layer 15, see Player.ChangeView) and the layer Utils.Raycast ignores.
         /// </summary>
         internal static readonly LayerMask s_mask = ~(1 << 15 | 1 << Utils.Raycast.IgnoredLayerId);
@@ -90,7 +85,7 @@ namespace Example
         /// </summary>
         static WeaponController Weapon(int iId, StaticData.weapon rec)
         {
-            bool bRay = StaticDb.Instance.bullet[rec.bullet_id.Value].bullet_type_id.Value == BEAM_BULLET_TYPE;
+            bool bRay = StaticDb.Instance.bullet[rec.bullet_id.Value].bullet_type_id.Value == (int)MMO.DbProxy.StaticData.EBulletType.RAY;
             GameObject viewGo = Scenes.Prefab("WeaponView" + iId, false);
             viewGo.AddComponent<MeshRenderer>();
             var view = viewGo.AddComponent<WeaponView>();

@@ -633,10 +633,9 @@ namespace Example
                     if (m.Name.StartsWith("On") && !s_messages.Contains(m.Name) && m.ReturnType == typeof(void) && m.GetParameters().All(p => p.HasDefaultValue)
                         && c.transform.Find(m.Name) == null)
                     {
-                        MethodInfo method = m;
                         string strKey, strField;
                         s_captions.TryGetValue(m.Name, out strKey);
-                        UnityAction action = () => method.Invoke(c, method.GetParameters().Select(p => p.DefaultValue).ToArray());
+                        UnityAction action = () => m.Invoke(c, m.GetParameters().Select(p => p.DefaultValue).ToArray());
                         Button own = s_ownButtons.TryGetValue(m.Name, out strField) ? t.GetField(strField).GetValue(c) as Button : null;
                         if (own != null)
                         {

@@ -8,6 +8,7 @@ using MMO.Common.Mathv;
 using MMO.Common.NetData;
 using MMO.Common.Operations;
 using MMO.Common.World.Rules;
+using MMO.DbProxy.StaticData;
 using UnityEngine;
 using Ops = MMO.Common.Operations;
 
@@ -107,8 +108,8 @@ namespace Server.Game
             }
             SetState(item, EItemStates.Active);
             item.m_iShieldId = ++m_iLastId;
-            item.m_fShieldEnd = Time.time + StaticDb.Instance.interactor[ShieldInteractor].max_time.Value;
-            SendAll(EGameEventCode.Interactor, new Sv2Cl_Interactor() { m_itemId = item.m_id, m_bAdded = true, m_interactorId = ShieldInteractor, m_instanceId = item.m_iShieldId }, null);
+            item.m_fShieldEnd = Time.time + StaticDb.Instance.interactor[(int)EInteractorTypes.SHIELD].max_time.Value;
+            SendAll(EGameEventCode.Interactor, new Sv2Cl_Interactor() { m_itemId = item.m_id, m_bAdded = true, m_interactorId = (int)EInteractorTypes.SHIELD, m_instanceId = item.m_iShieldId }, null);
         }
 
         /// <summary>
@@ -128,7 +129,7 @@ namespace Server.Game
             response.m_bulletsCount = --slot.m_bullets;
             StaticData.bullet bullet = StaticDb.Instance.bullet[weapon.bullet_id.Value];
             SendAll(EGameEventCode.BulletCast, new Sv2Cl_BulletCast() { m_itemId = shooter.m_id, m_slotId = iSlot, m_weaponId = iWeaponId, m_bulletId = bullet.id.Value, m_from = NetGame.ToVec3(vFrom), m_dir = NetGame.ToVec3(vDir) }, null);
-            if (bullet.bullet_type_id.Value == BulletRay)
+            if (bullet.bullet_type_id.Value == (int)EBulletType.RAY)
             {
                 slot.m_iRayShots++;
             }

@@ -46,10 +46,8 @@ namespace Server.Game
         public Dictionary<int, Dictionary<string, object>> SceneObjects { get; } = new Dictionary<int, Dictionary<string, object>>();
         #endregion
 
-        private const int BulletRay = 3;
         private const float HitRadius = 1.5f;
         private const float BotRange = 10.0f;
-        private const int ShieldInteractor = 2;
         /// <summary>Seconds an item stays Dead before it is Deactivated.</summary>
         private const float DeadTime = 2.0f;
         /// <summary>Kills of one team that end the game.</summary>

@@ -321,11 +321,11 @@ namespace Server.Reception
             return EOpRet.SUCCESS;
         }
 
-        private EOpRet LinkAccount(Account account, string strId, out object response)
+        private EOpRet LinkAccount(Account account, string strGoogleId, out object response)
         {
-            account.m_googleId = strId;
+            account.m_googleId = strGoogleId;
             Hashtable others = new Hashtable();
-            foreach (Account other in m_data.m_accounts.Where(a => a != account && a.m_googleId == strId))
+            foreach (Account other in m_data.m_accounts.Where(a => a != account && a.m_googleId == strGoogleId))
             {
                 others[other.m_token] = other.m_name;
             }
