@@ -288,7 +288,6 @@ public class BattleTests
         Host.Find("Slot BOTTOM_LEFT").GetComponent<UI.MechSetup.WeaponSlot>().SetWeapon(14);
         Spawn(player);
         var ui = Host.Get<BattleUi>();
-        var me = new MMO.Client.Unity.World.Rules.PlayerInfo() { AvatarId = player.Item.Id, Team = 1 };
         var bot = new MMO.Client.Unity.World.Rules.PlayerInfo() { AvatarId = Bot.m_id, Team = 2 };
         var end = typeof(BattleUi).GetMethod("OnGameEndResult", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
